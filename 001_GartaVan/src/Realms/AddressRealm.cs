@@ -1,0 +1,80 @@
+using Realms;
+
+namespace GartaVan.Realms
+{
+    public class AddressRealm : RealmObject
+    {
+        public string Id { get; set; }
+        public string StreetName { get; set; }
+        public string StreetNumber { get; set; }
+        public string StreetNumberSuffix { get; set; }
+        public string City { get; set; }
+        public string PostalCode { get; set; }
+        public string Country { get; set; }
+        public double Latitude { get; set; }
+        public double Longitude { get; set; }
+        public string CommonPlaceName { get; set; }
+        public string AddressDetails { get; set; }
+        public bool IsFavorite { get; set; }
+
+        public string FullAddress
+        {
+            get
+            {
+                // Builds "place, street number suffix, city, country"; empty parts are dropped
+                // with their separator. Example: empty place, "Main" "5" "b", "Oslo", "Norway"
+                // gives "Main 5b, Oslo, Norway" without the space before "b"? No: gives "Main 5 b,
+                // Oslo, Norway".
+                string address = IsNullOrEmptyField(CommonPlaceName, true)                                
+                                 + IsNullOrEmptyField(StreetName + AddSpaceBefore(StreetNumber) + AddSpaceBefore(StreetNumberSuffix), true)
+                                 + IsNullOrEmptyField(string.IsNullOrEmpty(Country) ? City : City + ", " + Country, false);
+                return address;
+            }
+        }
+        
+        public string ShortAddress
+        {
+            get
+            {
+                // Street line only, with no trailing separator; empty when the street name, number
+                // and suffix are all empty.
+                string address = IsNullOrEmptyField(StreetName + AddSpaceBefore(StreetNumber) + AddSpaceBefore(StreetNumberSuffix), false);
+
+                return address;
+            }
+        }
+
+        public string CommonAddress
+        {
+            get
+            {
+                // City follows the street's ", " with an extra leading space, e.g. "Main 5, " + "
+                // Oslo" gives "Main 5,  Oslo"; with no city the result can end in ", ".
+                string address = IsNullOrEmptyField(CommonPlaceName, true)
+                                 + IsNullOrEmptyField(StreetName + AddSpaceBefore(StreetNumber) + AddSpaceBefore(StreetNumberSuffix), true)
+                                 + AddSpaceBefore(City);
+
+                return address;
+            }
+        }
+
+        /// <summary>
+        /// Returns "" for null or empty input, otherwise the value, followed by ", " when
+        /// requested.
+        /// </summary>
+        private string IsNullOrEmptyField(string field, bool addSeparatorIfValueNotEmpty)
+        {
+            var returnValue =  string.IsNullOrEmpty(field) ? "" : field + (addSeparatorIfValueNotEmpty ? ", " : "");
+
+            return returnValue;
+        }
+
+        private string AddSpaceBefore(string field)
+        {
+            // Returns "" for null or empty input so missing parts add no stray spaces.
+            var returnValue = string.IsNullOrEmpty(field) ? "" : " " + field;;
+
+            return returnValue;
+        }
+    }
+}

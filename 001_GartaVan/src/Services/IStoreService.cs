@@ -1,0 +1,10 @@
+namespace GartaVan.Services
+{
+    /// <summary>
+    /// Opens the app's store listing.
+    /// </summary>
+    public interface IStoreService
+    {
+        void OpenStore();
+    }
+}

@@ -1,0 +1,21 @@
+using GartaVan.Localization;
+using GartaVan.Services.HubsService;
+using GartaVan.Services.OrderService;
+using GartaVan.Services.PushNofiticationService;
+using GartaVan.Services.SettingsService;
+using GartaVan.ViewModel.Order;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace GartaVan.View
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class Receipt : ContentPage
+    {
+        public Receipt()
+        {
+            // Builds the page from its compiled XAML; named elements stay null until this returns.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace GartaVan.ViewModel
+{
+    public class UserDisabledViewModel : BaseViewModel
+    {
+        public UserDisabledViewModel()
+        {
+            Title = App.AppTitle;
+        }
+    }
+}
