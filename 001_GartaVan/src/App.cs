@@ -45,7 +45,6 @@ using Microsoft.AppCenter.Crashes;
 
 namespace GartaVan
 {
-    [global::Xamarin.Forms.Xaml.XamlFilePathAttribute("App.xaml")]
     public partial class App : global::Xamarin.Forms.Application
     {
         
@@ -55,12 +54,6 @@ namespace GartaVan
         /// validation.
         /// </summary>
         private string startupNotificationId;
-        
-        public static string AppName;
-        
-        public static string AppTitle;
-        
-        public static Plugin.Geolocator.Abstractions.Position lastPosition;
         
         /// <summary>
         /// The container is used only after Bootstrapper.Run has been called with the same
@@ -111,7 +104,7 @@ namespace GartaVan
             set;
         }
         
-        public static Autofac.IComponentContext Context
+        public static global::Autofac.IComponentContext Context
         {
             get;
             set;

@@ -522,7 +522,8 @@ namespace GartaVan.Model
                 streetNumber = parts[1];
                 city = parts[2];
             }
-            return Parse(commonPlaceName, streetName, streetNumber, city);
+            // Parse takes the place, the street with its number, the city and the country.
+            return Parse(commonPlaceName, streetName + streetNumber, city, "");
         }
 
         public bool IsValid

@@ -1,7 +1,6 @@
 using System.Diagnostics.Contracts;
 using Newtonsoft.Json;
 using GartaVan.Annotations;
-using GartaVan.Resources;
 using GartaVan.DTO;
 
 namespace GartaVan.Model

@@ -11,7 +11,9 @@ namespace GartaVan.Model
         PaymentInstrument = 3,
         OrderStatus = 4,
         Payment= 5,
-        Info = 6
+        Info = 6,
+        Chat = 7,
+        OrderUpdate = 8
     }
 
     /// <summary>
@@ -23,6 +25,9 @@ namespace GartaVan.Model
         Information = 1,
         Success = 2,
         Warning = 4,
-        Error = 8
+        Error = 8,
+        Danger = 16,
+        Alert = 32,
+        Notification = 64
     }
 }

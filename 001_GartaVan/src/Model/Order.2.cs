@@ -1,13 +1,12 @@
 using System.Net.NetworkInformation;
 using System.Net.WebSockets;
 using GartaVan.Annotations;
-using GartaVan.Resources;
 using Xamarin.Forms;
 
 namespace GartaVan.Model
 {
     /// <summary>
-    /// Values 0 to 10 run in sequence; later states jump to 16, 32 and 64. Unknown is 32767, the
+    /// Values 0 to 12 run in sequence; later states jump to 16, 32 and 64. Unknown is 32767, the
     /// largest short.
     /// </summary>
     public enum OrderStatus
@@ -23,6 +22,8 @@ namespace GartaVan.Model
         NoCharge = 8,
         ServerCanceled = 9,
         ReceivedAsPreBooked = 10,
+        Distributing = 11,
+        Confirmed = 12,
         WaitingForCardBalance = 16,
         Charged = 32,
         Deleted = 64,

@@ -1,7 +1,56 @@
+using System;
 using GartaVan.Annotations;
 
 namespace GartaVan.Model
 {
+    /// <summary>
+    /// A way to pay: a card, a taxi card or paying in the taxi. The data members are those of
+    /// PaymentInstrumentDTO, so the two map onto each other by name.
+    /// </summary>
+    public class PaymentInstrument
+    {
+        public string Id { get; set; }
+        public string UserId { get; set; }
+        public string Name { get; set; }
+        public string Detail { get; set; }
+        public string Issuer { get; set; }
+        public string IssuerCountry { get; set; }
+        public string ExpireDate { get; set; }
+        public DateTimeOffset ExpireDateTime { get; set; }
+        public PaymentInstrumentStatus Status { get; set; }
+        public PaymentType Type { get; set; }
+        public DateTimeOffset UpdatedAt { get; set; }
+        public DateTimeOffset CreatedAt { get; set; }
+        public bool IsCompanyCard { get; set; }
+
+        /// <summary>
+        /// Icon that replaces the issuer's icon, e.g. "payattaxi.png" for the server's taxi cards.
+        /// </summary>
+        public string CustomIcon { get; set; }
+
+        /// <summary>
+        /// Icon shown where the instrument is chosen for an order.
+        /// </summary>
+        public string SelectionIconSource { get; set; }
+
+        /// <summary>
+        /// Set on instruments whose balance is read from the server.
+        /// </summary>
+        public bool IsDynamic { get; set; }
+
+        public string BalanceText { get; set; }
+
+        /// <summary>
+        /// The custom icon when set, otherwise the issuer's: an issuer "Visa" gives "visa.png".
+        /// </summary>
+        public string IconSource => !string.IsNullOrEmpty(this.CustomIcon) ? this.CustomIcon : this.Issuer?.ToLower() + ".png";
+
+        /// <summary>
+        /// Name "visa" and Detail "1234" give "VISA ****1234".
+        /// </summary>
+        public string Text => this.Name?.ToUpper() + " ****" + this.Detail;
+    }
+
     /// <summary>
     /// Blocked is 1 and Disabled is 2 implicitly, Deleted is 4, and 3 is unused.
     /// </summary>

@@ -23,7 +23,7 @@ namespace GartaVan.Realms
 				Email = order.Email,
 				OrderRef = order.OrderRef,
 				OrderTime = order.OrderTime,
-				UnixOrderTime = order.OrderTime.ToUnixTime(),
+				UnixOrderTime = order.OrderTime.ToUnixTimeSeconds(),
 				PickupAddress = order.PickupAddress.ToRealm(realm),
 				PrePaid = order.PrePaid,
 				SharingAllowed = order.SharingAllowed,

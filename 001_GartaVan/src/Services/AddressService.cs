@@ -56,7 +56,7 @@ namespace GartaVan.Services
             {
                 // Details are always requested in Finnish, whatever the UI language.
                 var placeDetailsResult = await googlePlaceApi.GetDetails(prediction.PlaceId, "fi");
-                if (placeDetailsResult != null && placeDetailsResult.Status == GoogleGeoStatus.Ok && placeDetailsResult.Item != null)
+                if (placeDetailsResult != null && placeDetailsResult.Status == GoogleResultStatus.Ok && placeDetailsResult.Item != null)
                 {
                     address =  BuildAddress(placeDetailsResult.Item);
                 }
@@ -84,7 +84,7 @@ namespace GartaVan.Services
             try
             {
                 var result = await googlePlaceApi.GetReverseGeocode(language, latitude, longitude);
-                if (result.Status == GoogleGeoStatus.Ok)
+                if (result.Status == GoogleResultStatus.Ok)
                 {
                     // Only the first reverse-geocode match is used.
                     address =  BuildAddress(result.Items.First());

@@ -76,7 +76,7 @@ namespace GartaVan.Services {
         Task<ErrorModel> ValidateOrderAsync(OrderDTO order);
 
         Task<ErrorModel> UpdateOrderPaymentInstrument(string orderId, PaymentInstrument pi);
-        void AddTaxiOrderStatusInfoToQueryLoop(string orderId, TaxiOrderStatusInfo status);
+        void AddTaxiOrderStatusInfoToQueryLoop(string orderId, TaxiOrderStatusInfo status = null);
 
         IEnumerable<Order> GetAllOrdersNotdone();
 

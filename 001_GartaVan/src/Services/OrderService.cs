@@ -442,7 +442,7 @@ namespace GartaVan.Services
         /// leaves its stored info unchanged. The timer is started if it is idle, so adding work
         /// always resumes polling.
         /// </summary>
-        public void AddTaxiOrderStatusInfoToQueryLoop(string orderId, TaxiOrderStatusInfo status)
+        public void AddTaxiOrderStatusInfoToQueryLoop(string orderId, TaxiOrderStatusInfo status = null)
         {
             lock (dictLock)
             {
@@ -472,7 +472,7 @@ namespace GartaVan.Services
         {
             // Resolved on every tick from the app container rather than injected through the
             // constructor.
-            var secureAuthStore = Autofac.ResolutionExtensions.Resolve<ISecureAuthStore>(App.Context);
+            var secureAuthStore = global::Autofac.ResolutionExtensions.Resolve<ISecureAuthStore>(App.Context);
             timer.StopTimer();
             try
             {

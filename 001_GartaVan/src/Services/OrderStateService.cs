@@ -5,8 +5,6 @@ using System.Threading.Tasks;
 using Autofac;
 using Microsoft.AppCenter.Analytics;
 using GartaVan.DTO;
-using GartaVan.Exceptions;
-using GartaVan.Extensions;
 using GartaVan.Helpers;
 using GartaVan.Model;
 using GartaVan.View;
@@ -1667,6 +1665,20 @@ namespace GartaVan.Services
                 });
             }
         }
+
+        #region Signals
+        // Names that this service raises through OnPropertyChanged to tell its listeners
+        // (OrderViewModel, MapView, MapViewModel) that something happened; they hold no value of
+        // their own, and listeners compare PropertyChangedEventArgs.PropertyName with them.
+        public object CommonAddress => null;
+        public object DestinationAddressSubstitute => null;
+        public object IllegalCarTypeCombination => null;
+        public object PassengerAmount => null;
+        public object ExistingOrderShown => null;
+        public object NewOrder => null;
+        public object EstimatedCostDescription => null;
+        public object TemplateAdded => null;
+        #endregion
 
         public void AddOrderTemplate()
         {

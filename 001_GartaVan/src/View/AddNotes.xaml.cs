@@ -1,5 +1,4 @@
 using Autofac;
-using GartaVan.Utils;
 using GartaVan.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

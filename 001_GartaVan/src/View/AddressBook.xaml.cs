@@ -14,7 +14,7 @@ namespace GartaVan.View
             InitializeComponent();
             ViewModel = viewModel;
             BindingContext = ViewModel;
-            SetBinding(Page.TitleProperty, "Title");
+            this.SetBinding(Page.TitleProperty, "Title");
             // Favourites is the starting tab, matching the XAML where only favoritesBox starts
             // white with height 6.
             addressBookList.SetBinding(ItemsView<Cell>.ItemsSourceProperty, "FavoritesCollection");

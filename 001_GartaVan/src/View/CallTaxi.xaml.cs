@@ -20,7 +20,7 @@ namespace GartaVan.View
 
             BindingContext = this.viewModel;
 
-            SetBinding(Page.TitleProperty, nameof(viewModel.Title));
+            this.SetBinding(Page.TitleProperty, nameof(viewModel.Title));
         }
 
         public CallTaxiViewModel ViewModel => this.viewModel;

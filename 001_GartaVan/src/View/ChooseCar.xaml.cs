@@ -6,22 +6,13 @@ using GartaVan.ViewModel;
 using Plugin.Settings.Abstractions;
 using Plugin.Settings;
 using Autofac;
-using GartaVan.Message;
 using Newtonsoft.Json;
 using ImageCircle.Forms.Plugin.Abstractions;
 using Xamarin.Essentials;
 using Plugin.Messaging;
 using Plugin.Share;
-using GartaVan.View.Messages;
 using Xamarin.Forms.Xaml;
-using GartaVan.Resx;
 using GartaVan.Model;
-using GartaVan.Message.Message;
-using GartaVan.Members;
-using GartaVan.LOG;
-using GartaVan.Enums;
-using GartaVan.Service;
-using GartaVan.Http.V3;
 
 namespace GartaVan.View
 {

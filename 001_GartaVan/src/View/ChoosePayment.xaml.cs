@@ -13,7 +13,7 @@ namespace GartaVan.View
             InitializeComponent();
             this.viewModel = viewModel;
             BindingContext = viewModel;
-            SetBinding(TitleProperty, "Title");
+            this.SetBinding(TitleProperty, "Title");
             paymentinstrumentList.ItemSelected += async (sender, args) =>
             {
                 if (args.SelectedItem != null)

@@ -17,9 +17,9 @@ namespace GartaVan.View
             this.ViewModel = viewModel;
             BindingContext = viewModel;
 
-            SetBinding(IsBusyProperty, nameof(ViewModel.IsBusy));
-            SetBinding(IconProperty, nameof(ViewModel.Icon));
-            SetBinding(TitleProperty, nameof(ViewModel.Title));
+            this.SetBinding(IsBusyProperty, nameof(ViewModel.IsBusy));
+            this.SetBinding(IconProperty, nameof(ViewModel.Icon));
+            this.SetBinding(TitleProperty, nameof(ViewModel.Title));
             if (BuildConfig.AppName == "Lahden Jalretec")
             {
                 noNotificationsText.TextColor = Color.Black;

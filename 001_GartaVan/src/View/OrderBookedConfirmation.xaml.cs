@@ -16,7 +16,7 @@ namespace GartaVan.View
 
             this.viewModel = viewModel;
             BindingContext = this.viewModel;
-            SetBinding(TitleProperty, "Title");
+            this.SetBinding(TitleProperty, "Title");
 
             // Only the build whose BuildConfig.AppName matches exactly gets black buttons with
             // yellow text; every other build keeps the colours from the XAML resources.

@@ -1,9 +1,3 @@
-using GartaVan.Localization;
-using GartaVan.Services.HubsService;
-using GartaVan.Services.OrderService;
-using GartaVan.Services.PushNofiticationService;
-using GartaVan.Services.SettingsService;
-using GartaVan.ViewModel.Order;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

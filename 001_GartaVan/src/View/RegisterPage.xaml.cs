@@ -18,7 +18,7 @@ namespace GartaVan.View
 
             // Mirrors the view model's IsBusy onto the page so the platform busy indicator shows
             // while it works.
-            SetBinding(Page.IsBusyProperty, nameof(RegisterationViewModel.IsBusy));
+            this.SetBinding(Page.IsBusyProperty, nameof(RegisterationViewModel.IsBusy));
 
             // Exact, case-sensitive match; any other app name keeps the default button style and
             // logo.

@@ -15,9 +15,9 @@ namespace GartaVan.View
             BindingContext = viewModel;
 
             // These paths resolve against the view model set as BindingContext just above.
-            SetBinding(IsBusyProperty, "IsBusy");
-            SetBinding(IconProperty, "Icon");
-            SetBinding(TitleProperty, "Title");
+            this.SetBinding(IsBusyProperty, "IsBusy");
+            this.SetBinding(IconProperty, "Icon");
+            this.SetBinding(TitleProperty, "Title");
 
             // Runs after InitializeComponent because the named elements exist only then. It
             // overrides the XAML defaults for the DorvoVan build.

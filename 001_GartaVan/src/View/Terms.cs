@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows.Input;
 using GartaVan.Helpers;
 using GartaVan.Interfaces;
-using GartaVan.ViewModel.Base;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -20,7 +20,7 @@ namespace GartaVan.View
             BindingContext = this.viewModel;
 
             // Page title follows the view model's Title property.
-            SetBinding(TitleProperty, "Title");
+            this.SetBinding(TitleProperty, "Title");
 
             // Branded build: hides the logo, swaps the background and restyles the new-order
             // button.

@@ -3,7 +3,6 @@ using System.Windows.Input;
 using Autofac;
 using Plugin.Toasts;
 using GartaVan.Interfaces;
-using GartaVan.Models;
 using GartaVan.Services;
 using Xamarin.Forms;
 

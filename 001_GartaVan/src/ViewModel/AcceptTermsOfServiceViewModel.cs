@@ -5,7 +5,6 @@ using Autofac;
 using Plugin.Toasts;
 using Polly;
 using GartaVan.Interfaces;
-using GartaVan.Models;
 using GartaVan.Services;
 using Xamarin.Forms;
 using Plugin.Connectivity;

@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using Microsoft.AppCenter.Analytics;
-using GartaVan.Extensions;
 using GartaVan.Helpers;
 using GartaVan.Model;
 using GartaVan.Services;

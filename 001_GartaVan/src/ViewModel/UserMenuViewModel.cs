@@ -13,6 +13,7 @@ using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
+using Settings = GartaVan.Helpers.Settings;
 
 namespace GartaVan.ViewModel
 {

@@ -13,6 +13,7 @@ using GartaVan.Services;
 using Xamarin.Forms;
 using TaskStackBuilder = AndroidX.Core.App.TaskStackBuilder;
 
+[assembly: Xamarin.Forms.Dependency(typeof(GartaVan.Droid.GcmService))]
 namespace GartaVan.Droid
 {
     /// <summary>

@@ -5,6 +5,7 @@ using GartaVan.Droid;
 using GartaVan.Services;
 using Uri = Android.Net.Uri;
 
+[assembly: Xamarin.Forms.Dependency(typeof(GartaVan.Droid.GooglePlayStoreService))]
 namespace GartaVan.Droid
 {
     public class GooglePlayStoreService : IStoreService

@@ -5,6 +5,7 @@ using Android.Content;
 using Xamarin.Auth;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(GartaVan.Droid.SecureAuthStoreDroid))]
 namespace GartaVan.Droid
 {
     public class SecureAuthStoreDroid : ISecureAuthStore

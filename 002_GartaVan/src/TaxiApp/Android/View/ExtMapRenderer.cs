@@ -11,6 +11,7 @@ using System.Reflection;
 using Android.Gms.Maps.Model;
 using Microsoft.AppCenter.Analytics;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ExtMap), typeof(TaxiApp.Android.View.ExtMapRenderer))]
 namespace TaxiApp.Android.View
 {
     public class ExtMapRenderer : MapRenderer, IOnMapReadyCallback
@@ -45,11 +46,12 @@ namespace TaxiApp.Android.View
                 {
                     
                     _map.MapLongClick += MapOnMapLongClick;
+                    _map.MapClick += googleMap_MapClick;
                 }
             }
             catch (Exception ex)
             {
-                // A failure hooking up the long-press is logged to App Center and does not stop
+                // A failure hooking up the taps is logged to App Center and does not stop
                 // the base call below.
                 Analytics.TrackEvent("ExtMapRenderer.OnMapReady()", new Dictionary<string, string> {{"Exception", ex.Message}, { "StackTrace", ex.StackTrace } });
             }
@@ -116,6 +118,7 @@ namespace TaxiApp.Android.View
             if (_map != null)
             {
                 _map.MapLongClick -= MapOnMapLongClick;
+                _map.MapClick -= googleMap_MapClick;
             }
             base.OnElementChanged(e);
             if (Control != null)
@@ -152,16 +155,16 @@ namespace TaxiApp.Android.View
                     marker.SetPosition(new LatLng(pin.Position.Latitude, pin.Position.Longitude));
                     marker.SetTitle(pin.Label);
                     // Pin types other than these three keep the default marker icon.
-                    if (pin.CustomPinType == CustomPinType.PickUpPin)
+                    if (pin.CustomPinType == CustomPinType.PickupAddress)
                     {
                         marker.SetIcon(BitmapDescriptorFactory.FromResource(Resource.Drawable.warning));
                     }
-                    else if (pin.CustomPinType == CustomPinType.CurrentPin)
+                    else if (pin.CustomPinType == CustomPinType.Taxi)
                     {
                         marker.SetIcon(BitmapDescriptorFactory.FromResource(Resource.Drawable.your_location_pin));
                     }
 
-                    else if (pin.CustomPinType == CustomPinType.DestinationPin)
+                    else if (pin.CustomPinType == CustomPinType.DestinationAddress)
                     {
                         marker.SetIcon(BitmapDescriptorFactory.FromResource(Resource.Drawable.destination_location_pin));
                     }

@@ -1,0 +1,49 @@
+using Xamarin.Forms;
+
+namespace GartaVan.View.Behaviors
+{
+    /// <summary>
+    /// Base of the entry validators: checks the text on every change, shows it red while it is
+    /// not valid, and reports the result in IsValid. A behavior does not inherit the entry's
+    /// BindingContext, so it takes the entry's own for the IsValid binding.
+    /// </summary>
+    public abstract class ValidatorBehavior : Behavior<Entry>
+    {
+        public static readonly BindableProperty IsValidProperty =
+            BindableProperty.Create(nameof(IsValid), typeof(bool), typeof(ValidatorBehavior), false, BindingMode.TwoWay);
+
+        public bool IsValid
+        {
+            get => (bool)GetValue(IsValidProperty);
+            set => SetValue(IsValidProperty, value);
+        }
+
+        protected abstract bool Validate(string text);
+
+        protected override void OnAttachedTo(Entry entry)
+        {
+            base.OnAttachedTo(entry);
+            BindingContext = entry.BindingContext;
+            entry.BindingContextChanged += OnEntryBindingContextChanged;
+            entry.TextChanged += OnEntryTextChanged;
+        }
+
+        protected override void OnDetachingFrom(Entry entry)
+        {
+            entry.BindingContextChanged -= OnEntryBindingContextChanged;
+            entry.TextChanged -= OnEntryTextChanged;
+            base.OnDetachingFrom(entry);
+        }
+
+        private void OnEntryBindingContextChanged(object sender, System.EventArgs e)
+        {
+            BindingContext = ((Entry)sender).BindingContext;
+        }
+
+        protected virtual void OnEntryTextChanged(object sender, TextChangedEventArgs e)
+        {
+            IsValid = Validate(e.NewTextValue);
+            ((Entry)sender).TextColor = IsValid ? Color.Default : Color.Red;
+        }
+    }
+}
