@@ -366,6 +366,7 @@ namespace GartaVan
         protected override void OnStart()
         {
             GartaVan.App.Foreground = true;
+            GartaVan.App.IsRunning = true;
             // StartGps is not awaited, so the HasGpsPermissions check below sees false unless the
             // permission check has already finished. In that case validation sends the default
             // position.

@@ -41,6 +41,10 @@ namespace GartaVan.Autofac
             var statusPath = Constants.StatusPath;
             var mapperConfig = new MapperConfiguration(cfg =>
             {
+                // Members are mapped from properties only. Matching source methods would try the
+                // generic LINQ methods on every collection member, which fails on current runtimes.
+                cfg.ShouldMapMethod = m => false;
+
                 // Maps a page type to a DTO, so only members whose names match OrderDTO properties
                 // are copied.
                 cfg.CreateMap<OrderPage, OrderDTO>();

@@ -126,6 +126,9 @@ namespace GartaVan.Services
         public void UpdateOrdersReceipt(OrderReceipt orderReceipt)
         {
             orderLocalStore.UpdateOrdersReceipt(orderReceipt);
+            // The order state shows the receipt when it belongs to the order on the map.
+            Device.BeginInvokeOnMainThread(()
+                => MessagingCenter.Send<IOrderService, OrderReceipt>(this, "orderReceipt", orderReceipt));
         }
 
         public void UpdateOrderStatus(string id, OrderStatus status)

@@ -1660,8 +1660,9 @@ namespace GartaVan.Services
                     NavigationPage.SetHasBackButton(rt, false);
                     rt.ViewModel.Receipt = receipt;
                     rt.ViewModel.CanGoToThankyouPage = true;
-                    // The receipt page becomes the root page, which drops the navigation stack.
-                    Xamarin.Forms.Application.Current.MainPage = rt;
+                    // The receipt page becomes the root of a new navigation page, which drops the
+                    // navigation stack and lets the receipt push the pages that follow it.
+                    Xamarin.Forms.Application.Current.MainPage = new NavigationPage(rt);
                 });
             }
         }

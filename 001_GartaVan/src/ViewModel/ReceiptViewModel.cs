@@ -42,11 +42,8 @@ namespace GartaVan.ViewModel
                     return;
                 }
 
-                IsBusy = true;
-
-                // HandleRating returns at once when IsBusy is true, and DoneCommand has just set
-                // IsBusy, so the rating is not sent from this path. HandleRating also clears
-                // IsBusy when it does run.
+                // HandleRating sets IsBusy while it sends the rating, which also keeps a second
+                // tap out, and clears it when it is done.
                 await HandleRating();
 
                 if (CanGoToThankyouPage)

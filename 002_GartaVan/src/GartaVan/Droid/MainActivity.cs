@@ -150,8 +150,8 @@ namespace GartaVan.Droid
         }
 
         /// <summary>
-        /// Checks only that the device and manifest support push messages; the sender registration
-        /// call is not made here.
+        /// Checks that the device and manifest support push messages, then registers with the
+        /// sender; the token arrives in GcmService.OnRegistered.
         /// </summary>
         private void RegisterWithGCM()
         {
@@ -159,6 +159,21 @@ namespace GartaVan.Droid
             Gcm.Client.GcmClient.CheckDevice(this);
             Gcm.Client.GcmClient.CheckManifest(this);
             Log.Info("MainActivity", "Registering...");
+            Gcm.Client.GcmClient.Register(this, BroadcastReceiver.SENDER_IDS);
+        }
+
+        /// <summary>
+        /// A tap on a notification while the activity exists arrives here. Once the app has
+        /// started, the notification's page is opened; on a cold start App opens it from OnStart.
+        /// </summary>
+        protected override void OnNewIntent(Android.Content.Intent intent)
+        {
+            base.OnNewIntent(intent);
+            var notificationId = intent?.GetStringExtra("notificationId");
+            if (notificationId != null && App.IsRunning)
+            {
+                App.LoadFromNotification(notificationId);
+            }
         }
     }
 }
