@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms.Maps (its served build needs a platform): the map control and its value
+// Stand-in for Xamarin.Forms.Maps (not served by any registry): the map control and its value
 // types. There is no map tile or geocoding service here, so the map keeps the region it was moved to
 // and the geocoder finds no positions.
 using System;

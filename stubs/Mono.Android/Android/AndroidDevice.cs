@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.Content;
@@ -309,7 +310,8 @@ namespace Android.App
                         catch (TargetInvocationException ex)
                         {
                             Android.Util.Log.Error("AndroidRuntime", "FATAL EXCEPTION: main\nUnable to instantiate service " + type.FullName + ": " + ex.InnerException);
-                            throw ex.InnerException;
+                            ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
+                            throw;
                         }
 
                         service.Attach(CurrentPackage.Context);
@@ -490,7 +492,7 @@ namespace Android.App
                 }
 
                 Show(existing, intent);
-                if (top != null && top != existing)
+                if (top != null && top != existing && CurrentActivity != top)
                 {
                     Cover(top);
                 }
@@ -511,15 +513,29 @@ namespace Android.App
                 Stack.Add(activity);
             }
 
-            activity.Perform(ActivityState.Created);
-            if (!activity.IsFinishing)
+            try
             {
-                activity.Perform(ActivityState.Started);
-            }
+                activity.Perform(ActivityState.Created);
+                if (!activity.IsFinishing)
+                {
+                    activity.Perform(ActivityState.Started);
+                }
 
-            if (!activity.IsFinishing)
+                if (!activity.IsFinishing)
+                {
+                    activity.Perform(ActivityState.Resumed);
+                }
+            }
+            catch (Exception ex)
             {
-                activity.Perform(ActivityState.Resumed);
+                // On a phone the app crashes here: the activity is gone and the exception is the crash.
+                Android.Util.Log.Error("AndroidRuntime", "FATAL EXCEPTION: main\nUnable to start activity " + intent.Component + ": " + ex);
+                lock (Gate)
+                {
+                    Stack.Remove(activity);
+                }
+
+                throw;
             }
 
             if (activity.IsFinishing)
@@ -533,7 +549,9 @@ namespace Android.App
                 return activity;
             }
 
-            if (top != null)
+            // The new activity may itself have brought the old one back to the top (e.g. a splash
+            // screen that starts the main activity), which then stays on screen.
+            if (top != null && CurrentActivity != top)
             {
                 Cover(top);
             }
@@ -607,14 +625,6 @@ namespace Android.App
 
             Console.WriteLine("[notification] " + posted);
             NotificationPosted?.Invoke(null, posted);
-        }
-
-        internal static void CancelNotification(int id)
-        {
-            lock (Gate)
-            {
-                Shade.RemoveAll(n => n.Id == id);
-            }
         }
 
         /// <summary>
@@ -850,8 +860,6 @@ namespace Android.App
     {
         private static SynchronizationContext context;
         private static int threadId = -1;
-
-        public static SynchronizationContext Context => context;
 
         public static bool IsCurrent => threadId == Thread.CurrentThread.ManagedThreadId;
 

@@ -93,10 +93,6 @@ namespace Android.App
     /// </summary>
     public class Application : ContextWrapper
     {
-        public Application()
-        {
-        }
-
         internal Application(Context @base)
             : base(@base)
         {
@@ -145,8 +141,6 @@ namespace Android.App
         public Window Window { get; } = new Window();
 
         public bool IsFinishing { get; private set; }
-
-        public bool IsDestroyed => this.State == ActivityState.Destroyed;
 
         /// <summary>
         /// Where the activity is in its lifecycle.
@@ -348,13 +342,14 @@ namespace Android.App
         {
             while (true)
             {
-                (Intent Intent, TaskCompletionSource<bool> Done) next;
+                (Intent Intent, TaskCompletionSource<bool> Done) next = default;
+                bool idle;
                 lock (this.queue)
                 {
-                    if (this.queue.Count == 0)
+                    idle = this.queue.Count == 0;
+                    if (idle)
                     {
                         this.working = false;
-                        next = default;
                     }
                     else
                     {
@@ -362,10 +357,10 @@ namespace Android.App
                     }
                 }
 
-                if (next.Intent == null && next.Done == null)
+                if (idle)
                 {
                     AndroidDevice.OnServiceStopped(this);
-                    break;
+                    return;
                 }
 
                 try

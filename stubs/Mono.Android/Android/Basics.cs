@@ -2,7 +2,6 @@
 // Android.Util, Android.OS and Android.Net as far as the Android part uses them.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 
 namespace Android.Runtime
 {
@@ -77,9 +76,6 @@ namespace Android.OS
     public enum BuildVersionCodes
     {
         Froyo = 8,
-        Lollipop = 21,
-        O = 26,
-        S = 31,
         Tiramisu = 33,
     }
 
@@ -102,11 +98,7 @@ namespace Android.OS
     /// </summary>
     public class BaseBundle : Java.Lang.Object
     {
-        private readonly Dictionary<string, object> values = new Dictionary<string, object>();
-
-        public int Size() => this.values.Count;
-
-        public bool ContainsKey(string key) => this.values.ContainsKey(key);
+        private readonly Dictionary<string, string> values = new Dictionary<string, string>();
 
         public ICollection<string> KeySet() => new List<string>(this.values.Keys);
 
@@ -120,8 +112,7 @@ namespace Android.OS
                 return null;
             }
 
-            return value as Java.Lang.Object
-                ?? (value is string text ? new Java.Lang.String(text) : new Java.Lang.Boxed(value));
+            return new Java.Lang.String((string)value);
         }
 
         /// <summary>
@@ -129,20 +120,10 @@ namespace Android.OS
         /// </summary>
         public string GetString(string key)
         {
-            return this.values.TryGetValue(key, out var value) ? value as string : null;
+            return this.values.TryGetValue(key, out var value) ? value : null;
         }
 
         public void PutString(string key, string value)
-        {
-            this.values[key] = value;
-        }
-
-        public int GetInt(string key, int defaultValue = 0)
-        {
-            return this.values.TryGetValue(key, out var value) && value is int number ? number : defaultValue;
-        }
-
-        public void PutInt(string key, int value)
         {
             this.values[key] = value;
         }
@@ -165,7 +146,7 @@ namespace Android.OS
             var parts = new List<string>();
             foreach (var pair in this.values)
             {
-                parts.Add(pair.Key + "=" + Convert.ToString(pair.Value, CultureInfo.InvariantCulture));
+                parts.Add(pair.Key + "=" + pair.Value);
             }
 
             return "Bundle[{" + string.Join(", ", parts) + "}]";
@@ -189,13 +170,6 @@ namespace Android.OS
             }
         }
 
-        public void PutAll(Bundle other)
-        {
-            if (other != null)
-            {
-                this.CopyFrom(other);
-            }
-        }
     }
 }
 

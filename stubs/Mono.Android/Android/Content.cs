@@ -193,12 +193,6 @@ namespace Android.Content
             return this;
         }
 
-        public Intent SetAction(string action)
-        {
-            this.Action = action;
-            return this;
-        }
-
         public Intent AddCategory(string category)
         {
             if (!this.categories.Contains(category))
@@ -215,32 +209,7 @@ namespace Android.Content
             return this;
         }
 
-        public Intent PutExtra(string name, int value)
-        {
-            (this.extras ?? (this.extras = new Bundle())).PutInt(name, value);
-            return this;
-        }
-
-        public Intent PutExtras(Bundle extras)
-        {
-            (this.extras ?? (this.extras = new Bundle())).PutAll(extras);
-            return this;
-        }
-
-        /// <summary>
-        /// Replaces all extras (null removes them).
-        /// </summary>
-        public Intent ReplaceExtras(Bundle extras)
-        {
-            this.extras = extras == null ? null : new Bundle(extras);
-            return this;
-        }
-
-        public bool HasExtra(string name) => this.extras != null && this.extras.ContainsKey(name);
-
         public string GetStringExtra(string name) => this.extras?.GetString(name);
-
-        public int GetIntExtra(string name, int defaultValue) => this.extras == null ? defaultValue : this.extras.GetInt(name, defaultValue);
 
         /// <summary>
         /// Whether the two intents are the same for intent resolution: action, data, component and
@@ -351,31 +320,6 @@ namespace Android.Content.Res
         }
 
         internal string Root { get; }
-
-        /// <summary>
-        /// Opens the asset; throws Java.IO.IOException when there is no such asset.
-        /// </summary>
-        public Stream Open(string fileName)
-        {
-            var path = this.PathOf(fileName);
-            if (!File.Exists(path))
-            {
-                throw new Java.IO.IOException(fileName);
-            }
-
-            return File.OpenRead(path);
-        }
-
-        /// <summary>
-        /// Names of the assets in the folder (empty when there is none).
-        /// </summary>
-        public string[] List(string path)
-        {
-            var dir = this.PathOf(path);
-            return Directory.Exists(dir)
-                ? Directory.GetFileSystemEntries(dir).Select(System.IO.Path.GetFileName).ToArray()
-                : new string[0];
-        }
 
         internal bool Exists(string fileName) => File.Exists(this.PathOf(fileName));
 

@@ -140,10 +140,6 @@ namespace Android.App
             AndroidDevice.PostNotification(id, notification);
         }
 
-        public void Cancel(int id)
-        {
-            AndroidDevice.CancelNotification(id);
-        }
     }
 
     /// <summary>
@@ -177,11 +173,6 @@ namespace Android.App
         public IReadOnlyList<Intent> Intents => this.intents.Select(i => new Intent(i)).ToList();
 
         public bool IsCanceled { get; private set; }
-
-        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
-        {
-            return GetActivities(context, requestCode, new[] { intent }, flags);
-        }
 
         public static PendingIntent GetActivities(Context context, int requestCode, Intent[] intents, PendingIntentFlags flags)
         {
@@ -250,14 +241,6 @@ namespace Android.App
             foreach (var intent in toStart)
             {
                 this.context.StartActivity(intent);
-            }
-        }
-
-        public void Cancel()
-        {
-            lock (Live)
-            {
-                this.CancelLocked();
             }
         }
 

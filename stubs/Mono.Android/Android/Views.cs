@@ -29,19 +29,9 @@ namespace Android.Graphics
 
         public static Color White => new Color(unchecked((int)0xFFFFFFFF));
 
-        public static Color Black => new Color(unchecked((int)0xFF000000));
-
         public static Color Transparent => new Color(0);
 
         public int Argb { get; }
-
-        public byte A => (byte)(this.Argb >> 24);
-
-        public byte R => (byte)(this.Argb >> 16);
-
-        public byte G => (byte)(this.Argb >> 8);
-
-        public byte B => (byte)this.Argb;
 
         public static implicit operator int(Color color) => color.Argb;
 
@@ -161,8 +151,6 @@ namespace Android.Graphics.Drawables
             this.layers = layers ?? throw new ArgumentNullException(nameof(layers));
         }
 
-        public int NumberOfLayers => this.layers.Length;
-
         public Drawable GetDrawable(int index)
         {
             return this.layers[index];
@@ -212,10 +200,6 @@ namespace Android.Views
             : base(context)
         {
         }
-
-        public int ChildCount => this.children.Count;
-
-        public View GetChildAt(int index) => this.children[index];
 
         public void AddView(View child)
         {

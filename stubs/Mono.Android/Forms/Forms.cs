@@ -8,6 +8,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -57,6 +58,7 @@ namespace Xamarin.Forms
             }
 
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
+            DependencyService.Register<IDeserializer, PropertiesDeserializer>();
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
             IsInitialized = true;
         }
@@ -156,6 +158,50 @@ namespace Xamarin.Forms.Platform.Android
             var style = new Style(typeof(Label));
             style.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = AndroidPlatformServices.SizeOf(size, typeof(Label)) });
             return style;
+        }
+    }
+
+    /// <summary>
+    /// Keeps Application.Properties in the app's private files (PropertyStore.forms in the phone
+    /// storage folder), so they survive a restart.
+    /// </summary>
+    internal sealed class PropertiesDeserializer : IDeserializer
+    {
+        private static readonly object Gate = new object();
+
+        private static string FilePath => Path.Combine(DeviceStorage.Folder, "isolated-storage", "PropertyStore.forms");
+
+        public Task<IDictionary<string, object>> DeserializePropertiesAsync()
+        {
+            lock (Gate)
+            {
+                var file = FilePath;
+                if (!File.Exists(file))
+                {
+                    return Task.FromResult<IDictionary<string, object>>(null);
+                }
+
+                using (var stream = File.OpenRead(file))
+                {
+                    return Task.FromResult<IDictionary<string, object>>(
+                        (Dictionary<string, object>)new DataContractSerializer(typeof(Dictionary<string, object>)).ReadObject(stream));
+                }
+            }
+        }
+
+        public Task SerializePropertiesAsync(IDictionary<string, object> properties)
+        {
+            lock (Gate)
+            {
+                var file = FilePath;
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
+                using (var stream = File.Create(file))
+                {
+                    new DataContractSerializer(typeof(Dictionary<string, object>)).WriteObject(stream, new Dictionary<string, object>(properties));
+                }
+            }
+
+            return Task.CompletedTask;
         }
     }
 

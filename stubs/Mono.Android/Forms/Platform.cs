@@ -37,12 +37,15 @@ namespace Xamarin.Forms.Platform.Android
         public static int ToolbarResource { get; set; }
 
         /// <summary>
-        /// Back goes to the Forms page first (a pushed page is popped); when the page does not handle
+        /// Back goes to the Forms page on top first: the last modal page (which pops itself unless it
+        /// handles Back), else the main page (a pushed page is popped); when the page does not handle
         /// it, the activity does.
         /// </summary>
         public override void OnBackPressed()
         {
-            if (this.application?.MainPage?.SendBackButtonPressed() == true)
+            var main = this.application?.MainPage;
+            var top = main == null ? null : System.Linq.Enumerable.LastOrDefault(main.Navigation.ModalStack) ?? main;
+            if (top?.SendBackButtonPressed() == true)
             {
                 return;
             }
@@ -68,6 +71,20 @@ namespace Xamarin.Forms.Platform.Android
 
             this.application = application ?? throw new ArgumentNullException(nameof(application));
             Application.SetCurrentApplication(application);
+            application.PropertyChanged += this.OnApplicationPropertyChanged;
+        }
+
+        /// <summary>
+        /// A new main page replaces what the screen shows, modal pages included, as the phone's
+        /// Forms platform does when it sets a new root page.
+        /// </summary>
+        private void OnApplicationPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            var navigation = e.PropertyName == nameof(Application.MainPage) ? this.application.MainPage?.Navigation : null;
+            for (var left = navigation?.ModalStack.Count ?? 0; left > 0; left--)
+            {
+                navigation.PopModalAsync(false);
+            }
         }
 
         /// <summary>

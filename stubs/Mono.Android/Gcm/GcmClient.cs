@@ -90,16 +90,6 @@ namespace Gcm.Client
             AndroidDevice.SendBroadcast(callback);
         }
 
-        /// <summary>
-        /// Unregisters the app; the receiver gets a callback with "unregistered".
-        /// </summary>
-        public static void UnRegister(Context context)
-        {
-            var callback = new Intent(Constants.INTENT_FROM_GCM_REGISTRATION_CALLBACK).AddCategory(context.PackageName);
-            callback.PutExtra(Constants.EXTRA_UNREGISTERED, context.PackageName);
-            AndroidDevice.SendBroadcast(callback);
-        }
-
         private static IEnumerable<Type> AppTypes()
         {
             try

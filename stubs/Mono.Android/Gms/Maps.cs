@@ -100,11 +100,8 @@ namespace Android.Gms.Maps.Model
     /// </summary>
     public sealed class Marker : Java.Lang.Object
     {
-        private readonly GoogleMap map;
-
-        internal Marker(GoogleMap map, MarkerOptions options)
+        internal Marker(MarkerOptions options)
         {
-            this.map = map;
             this.Position = options.Position;
             this.Title = options.Title;
             this.Icon = options.Icon ?? BitmapDescriptorFactory.DefaultMarker();
@@ -115,11 +112,6 @@ namespace Android.Gms.Maps.Model
         public string Title { get; set; }
 
         public BitmapDescriptor Icon { get; }
-
-        public void Remove()
-        {
-            this.map.RemoveMarker(this);
-        }
 
         public override string ToString() => this.Title + " " + this.Position;
     }
@@ -197,7 +189,7 @@ namespace Android.Gms.Maps
                 throw new ArgumentException("no position in marker options");
             }
 
-            var marker = new Marker(this, options);
+            var marker = new Marker(options);
             lock (this.markers)
             {
                 this.markers.Add(marker);
@@ -236,14 +228,6 @@ namespace Android.Gms.Maps
         public void LongClick(LatLng point)
         {
             this.MapLongClick?.Invoke(this, new MapLongClickEventArgs(point));
-        }
-
-        internal void RemoveMarker(Marker marker)
-        {
-            lock (this.markers)
-            {
-                this.markers.Remove(marker);
-            }
         }
 
         public class MapClickEventArgs : EventArgs

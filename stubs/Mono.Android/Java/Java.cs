@@ -43,24 +43,6 @@ namespace Java.Lang
     }
 
     /// <summary>
-    /// A boxed value other than a string, as a Bundle hands it back.
-    /// </summary>
-    internal sealed class Boxed : Object
-    {
-        public Boxed(object value)
-        {
-            this.Value = value;
-        }
-
-        public object Value { get; }
-
-        public override string ToString()
-        {
-            return Convert.ToString(this.Value, CultureInfo.InvariantCulture);
-        }
-    }
-
-    /// <summary>
     /// The Java class of a managed type.
     /// </summary>
     public sealed class Class : Object
@@ -74,8 +56,6 @@ namespace Java.Lang
         /// The managed type behind the class.
         /// </summary>
         public Type Type { get; }
-
-        public string Name => this.Type.FullName;
 
         public static Class FromType(Type type)
         {

@@ -45,7 +45,11 @@ namespace TaxiApp.Android.View
                 if (_map != null) 
                 {
                     
+                    // The base renderer also asks for the map with this renderer as callback, so
+                    // this runs twice; the handlers are attached once.
+                    _map.MapLongClick -= MapOnMapLongClick;
                     _map.MapLongClick += MapOnMapLongClick;
+                    _map.MapClick -= googleMap_MapClick;
                     _map.MapClick += googleMap_MapClick;
                 }
             }

@@ -1,0 +1,83 @@
+// Test fixture: a stand-in phone for one test — a fresh phone storage folder, the taxi server
+// stand-in started in this process (or no server at all), and a host session that starts the app
+// and takes touch lines exactly as the AndroidHost prompt does.
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using AndroidHost;
+using TaxiServer;
+using Xunit;
+
+// The app, Xamarin.Forms and the Android stand-in keep process-wide state: one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace GartaVan.Tests
+{
+    public sealed class Phone : IAsyncDisposable
+    {
+        private readonly string deviceDir;
+
+        private Phone(TaxiServerHost server, string deviceDir)
+        {
+            this.Server = server;
+            this.deviceDir = deviceDir;
+        }
+
+        public TaxiServerHost Server { get; }
+
+        public HostSession Session { get; } = new HostSession();
+
+        /// <summary>
+        /// A new phone; with <paramref name="server"/> false the app's server address is a free port
+        /// that nothing listens on.
+        /// </summary>
+        public static async Task<Phone> StartAsync(bool server = true)
+        {
+            var deviceDir = Path.Combine(Path.GetTempPath(), "gartavan-test-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("GARTAVAN_DEVICE_DIR", deviceDir);
+            var host = server ? await TaxiServerHost.StartAsync("http://127.0.0.1:0/") : null;
+            Environment.SetEnvironmentVariable("GARTAVAN_API_PATH", host?.BaseAddress ?? $"http://127.0.0.1:{FreePort()}/");
+            return new Phone(host, deviceDir);
+        }
+
+        /// <summary>
+        /// Sends "VERB N REST" for the element whose screen line contains <paramref name="element"/>.
+        /// </summary>
+        public string Touch(string verb, string element, string rest = "")
+        {
+            var line = this.Session.Screen.Split('\n').FirstOrDefault(l => l.Contains(element));
+            Assert.True(line != null, element + " is not on the screen:\n" + this.Session.Screen);
+            return this.Session.Send($"{verb} {Regex.Match(line, @"\d+").Value} {rest}".Trim());
+        }
+
+        public async ValueTask DisposeAsync()
+        {
+            this.Session.Dispose();
+            if (this.Server != null)
+            {
+                await this.Server.DisposeAsync();
+            }
+
+            try
+            {
+                Directory.Delete(this.deviceDir, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+    }
+}
