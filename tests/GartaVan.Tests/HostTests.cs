@@ -29,15 +29,7 @@ namespace GartaVan.Tests
         public async Task RegisteringByTouchReachesTheMap()
         {
             await using var phone = await Phone.StartAsync();
-            phone.Session.Start();
-            phone.Touch("tap", "[RegisterButton]");
-            phone.Touch("type", "[NameEntry]", "Test User");
-            phone.Touch("type", "[PhoneNumberEntry]", "+358401112223");
-            phone.Touch("type", "[EmailEntry]", "test.user@example.com");
-            Assert.Contains("=== Settings", phone.Touch("tap", "[RegisterPageButton]"));
-            Assert.Contains("=== Confirmation", phone.Touch("tap", "[RegisterButton]"));
-            phone.Touch("type", "[PinEntry]", phone.Server.State.LastPin("+358401112223"));
-            var screen = phone.Touch("tap", "[ConfirmButton]");
+            var screen = phone.StartRegistered();
             Assert.Contains("=== MapView", screen);
             Assert.Contains("Map ", screen);
             Assert.Empty(phone.Session.Crashes);

@@ -29,7 +29,7 @@ namespace GartaVan.Tests
 
         public TaxiServerHost Server { get; }
 
-        public HostSession Session { get; } = new HostSession();
+        public HostSession Session { get; private set; } = new HostSession();
 
         /// <summary>
         /// A new phone; with <paramref name="server"/> false the app's server address is a free port
@@ -52,6 +52,33 @@ namespace GartaVan.Tests
             var line = this.Session.Screen.Split('\n').FirstOrDefault(l => l.Contains(element));
             Assert.True(line != null, element + " is not on the screen:\n" + this.Session.Screen);
             return this.Session.Send($"{verb} {Regex.Match(line, @"\d+").Value} {rest}".Trim());
+        }
+
+        /// <summary>
+        /// Starts the app and registers a new user by touch, with the PIN from the server's SMS;
+        /// returns the screen after the PIN is confirmed (the map).
+        /// </summary>
+        public string StartRegistered(string phoneNumber = "+358401112223", string name = "Test User")
+        {
+            this.Session.Start();
+            this.Touch("tap", "[RegisterButton]");
+            this.Touch("type", "[NameEntry]", name);
+            this.Touch("type", "[PhoneNumberEntry]", phoneNumber);
+            this.Touch("type", "[EmailEntry]", "test.user@example.com");
+            this.Touch("tap", "[RegisterPageButton]");
+            this.Touch("tap", "[RegisterButton]");
+            this.Touch("type", "[PinEntry]", this.Server.State.LastPin(phoneNumber));
+            return this.Touch("tap", "[ConfirmButton]");
+        }
+
+        /// <summary>
+        /// Closes the app and starts it again on the same phone storage, as after a reboot.
+        /// </summary>
+        public string Restart(string notificationId = null)
+        {
+            this.Session.Dispose();
+            this.Session = new HostSession();
+            return this.Session.Start(notificationId);
         }
 
         public async ValueTask DisposeAsync()
