@@ -123,12 +123,12 @@ namespace GartaVan.Autofac
 
             // Every local store and UserConfigurationViewModel share this one configuration, so
             // they all open the same "bookataxi.realm" file. A change to any RealmObject schema
-            // needs SchemaVersion raised above 0, together with a migration or a reset, or opening
-            // the realm fails.
+            // needs SchemaVersion raised, together with a migration or a reset, or opening the
+            // realm fails; 1 added the address and order fields that the realm classes lacked.
             builder.Register(c => 
             {
                 var config = new RealmConfiguration("bookataxi.realm");
-                config.SchemaVersion = 0;
+                config.SchemaVersion = 1;
                 return config;
             })
                 .As<RealmConfiguration>()

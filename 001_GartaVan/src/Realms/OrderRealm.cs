@@ -44,6 +44,11 @@ namespace GartaVan.Realms
 
 		public DateTimeOffset UpdatedAt { get; set; }
 		public DateTimeOffset CreatedAt { get; set; }
+		public DateTimeOffset DropOffTime { get; set; }
+		public int TimeZoneOffset { get; set; }
+		public int NrOfPassengers { get; set; }
+		public string Agreement { get; set; }
+		public bool IsFixedPrice { get; set; }
 
 		/// <summary>
 		/// True for orders still in progress; any status not listed, including undefined values, is

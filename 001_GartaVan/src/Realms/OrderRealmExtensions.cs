@@ -38,7 +38,12 @@ namespace GartaVan.Realms
 				Rating = order.Rating,
 				RatingIsSubmitted = order.RatingIsSubmitted,
 				TaxiOrderStatusinfo = order.TaxiOrderStatusInfo?.ToRealm(realm),
-				UpdatedAt = order.UpdatedAt
+				UpdatedAt = order.UpdatedAt,
+				DropOffTime = order.DropOffTime,
+				TimeZoneOffset = order.TimeZoneOffset,
+				NrOfPassengers = order.NrOfPassengers,
+				Agreement = order.Agreement,
+				IsFixedPrice = order.IsFixedPrice
 			};
 			
 			// Left unset when there is no destination; the pickup address and car type above are
@@ -82,7 +87,12 @@ namespace GartaVan.Realms
 				RatingIsSubmitted = orderRealm.RatingIsSubmitted,
 				TaxiOrderStatusInfo = orderRealm.TaxiOrderStatusinfo?.ToTaxiOrderStatusinfo(),
 				UpdatedAt = orderRealm.UpdatedAt,
-				CreatedAt = orderRealm.CreatedAt
+				CreatedAt = orderRealm.CreatedAt,
+				DropOffTime = orderRealm.DropOffTime,
+				TimeZoneOffset = orderRealm.TimeZoneOffset,
+				NrOfPassengers = orderRealm.NrOfPassengers,
+				Agreement = orderRealm.Agreement,
+				IsFixedPrice = orderRealm.IsFixedPrice
 			};
 			
 			// Only copied when a receipt is stored, otherwise the order keeps whatever its
