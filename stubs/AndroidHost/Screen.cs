@@ -400,7 +400,7 @@ namespace AndroidHost
             }
 
             var actions = row.Cell?.ContextActions.Select(a => a.Text).ToList();
-            this.Add(row, depth, "Row", string.Join(" | ", texts.Where(t => !string.IsNullOrWhiteSpace(t)).Select(Quote)) + (actions?.Count > 0 ? " (swipe: " + string.Join(", ", actions) + ")" : string.Empty));
+            this.Add(row, depth, "Row", string.Join(" | ", texts.Where(t => !string.IsNullOrWhiteSpace(t)).Select(Quote)) + (row.Cell?.IsEnabled == false ? " (disabled)" : string.Empty) + (actions?.Count > 0 ? " (swipe: " + string.Join(", ", actions) + ")" : string.Empty));
 
             // What in the row takes a touch of its own: buttons, inputs and tappable parts.
             if (row.View != null)

@@ -10,6 +10,8 @@
 //                                               are the trips left;
 //   all digits, 10-19 long, starting with 9  -> expired (ErrorType 201 TaxiCardExpired);
 //   anything else                            -> unknown (ErrorType 200 TaxiCardDoesntExist).
+// A known card's validity is the card system's, not the one the app sends (its add-card page has no
+// field for it and always sends its test card's "01/17"); a card with nothing left is not valid.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -67,14 +69,13 @@ namespace TaxiServer
                                 IssuerCountry = "FI",
                                 Status = 0,
                                 Type = PaymentType.TaxiCard,
+                                ExpireDate = "12/99",
+                                ExpireDateTime = now.AddDays(5000),
                                 CreatedAt = now,
                             },
                         };
                         state.PaymentInstruments.Add(card);
                     }
-                    var (expireDate, expireDateTime) = Validity(request.Validity);
-                    card.Instrument.ExpireDate = expireDate;
-                    card.Instrument.ExpireDateTime = expireDateTime;
                     card.Instrument.UpdatedAt = DateTimeOffset.Now;
                 }
                 state.Log("card", $"taxi card {card.Instrument.Detail} registered for {user.User.Id} as {card.Instrument.Id}");
@@ -237,13 +238,13 @@ namespace TaxiServer
 
         private static PaymentInstrumentValidationResultDto Check(PaymentInstrumentRecord card)
         {
-            bool inDate = card.Instrument.ExpireDateTime >= DateTimeOffset.Now;
+            bool valid = card.Instrument.ExpireDateTime >= DateTimeOffset.Now && (card.Instrument.Type != PaymentType.TaxiCard || card.ProductsLeft > 0);
             return new PaymentInstrumentValidationResultDto
             {
                 PaymentInstrumentId = card.Instrument.Id,
                 IsUnBlocked = true,
                 IsActive = true,
-                IsValid = inDate,
+                IsValid = valid,
                 IsOnlineAuthorized = true,
                 ProductName = card.Instrument.Type != PaymentType.TaxiCard ? card.Instrument.Name
                     : card.BalanceType == BalanceType.Trip ? "Taxi card, trips" : "Taxi card, money",
@@ -256,21 +257,6 @@ namespace TaxiServer
         private static string Mask(string number)
         {
             return new string('*', number.Length - 4) + number.Substring(number.Length - 4);
-        }
-
-        /// <summary>
-        /// "MM/YY" as sent (year 20YY), and the last second of that month. A card sent without a
-        /// validity gets none: "12/99" and a date far ahead, as the app gives its own instruments.
-        /// </summary>
-        private static (string, DateTimeOffset) Validity(string validity)
-        {
-            var match = System.Text.RegularExpressions.Regex.Match((validity ?? string.Empty).Trim(), @"^(\d{1,2})\s*/\s*(\d{2})$");
-            if (match.Success && int.TryParse(match.Groups[1].Value, out var month) && month >= 1 && month <= 12)
-            {
-                var start = new DateTimeOffset(2000 + int.Parse(match.Groups[2].Value, CultureInfo.InvariantCulture), month, 1, 0, 0, 0, TimeSpan.Zero);
-                return (validity.Trim(), start.AddMonths(1).AddSeconds(-1));
-            }
-            return ("12/99", DateTimeOffset.UtcNow.AddDays(5000));
         }
     }
 }

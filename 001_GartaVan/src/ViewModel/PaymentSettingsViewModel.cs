@@ -202,7 +202,7 @@ namespace GartaVan.ViewModel
                         PaymentInstrumentCollection[index].IsDefault = false;
                     }
 
-                    if (isOutOfTripsBalanace || isOutOfMoneyBalance)
+                    if ((isOutOfTripsBalanace || isOutOfMoneyBalance) && PaymentInstrumentCollection[index].IsDefault)
                     {
                         PaymentInstrumentCollection[0].IsDefault = true;
                         PaymentInstrumentCollection[index].IsDefault = false;
