@@ -624,6 +624,9 @@ namespace GartaVan
         /// </summary>
         public static void LoadFromNotification(string notificationId)
         {
+            // The page a notification opens may still be on the shown navigation stack, which the
+            // map replaces; pushing it again from there throws, so that stack is emptied first.
+            (Xamarin.Forms.Application.Current.MainPage as Xamarin.Forms.NavigationPage)?.PopToRootAsync(false);
             GartaVan.Services.INotificationService notificationService = GartaVan.App.Context.Resolve<GartaVan.Services.INotificationService>();
             GartaVan.Model.Notification notification = notificationService.Get(notificationId);
             // The order, order status and payment targets all go through GoToOrder, using the

@@ -39,6 +39,7 @@ namespace AndroidHost
         {
             this.output = output ?? TextWriter.Null;
             this.Loop = new UiLoop { AfterEach = this.CheckShownPage, Crashed = this.OnCrash };
+            AndroidDevice.Crashed += this.OnServiceCrash;
         }
 
         /// <summary>
@@ -255,6 +256,7 @@ namespace AndroidHost
                     activity.Finish();
                 }
             }).GetAwaiter().GetResult();
+            AndroidDevice.Crashed -= this.OnServiceCrash;
             MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
             this.http.Dispose();
@@ -358,6 +360,16 @@ namespace AndroidHost
 
             Android.Util.Log.Error("AndroidRuntime", "FATAL EXCEPTION: main\n" + ex);
             this.Write("[crash] " + ex.GetType().Name + ": " + ex.Message + " (stack trace in the log on standard error)");
+        }
+
+        private void OnServiceCrash(object sender, Exception ex)
+        {
+            lock (this.crashes)
+            {
+                this.crashes.Add(ex);
+            }
+
+            this.Write("[crash] " + ex.GetType().Name + ": " + ex.Message + " (in a service; stack trace in the log on standard error)");
         }
 
         private void ShowAlert(AlertArguments args)

@@ -105,7 +105,7 @@ namespace AndroidHost
                         return null;
                     case "notifications":
                         var shade = AndroidDevice.Notifications;
-                        return shade.Count == 0 ? "No notifications." : string.Join(Environment.NewLine, shade.Select(n => $"  [{n.Id}] {n}"));
+                        return shade.Count == 0 ? "No notifications." : string.Join(Environment.NewLine, shade.Select(n => $"  [{n.Id}] {n}{TapExtras(n)}"));
                     case "open-notification":
                         return AndroidDevice.TapNotification(int.Parse(rest, CultureInfo.InvariantCulture)) ? null : "No notification " + rest + ".";
                     case "gps":
@@ -184,6 +184,16 @@ namespace AndroidHost
             {
                 return "Missing a value in: " + line;
             }
+        }
+
+        /// <summary>
+        /// The extras of the intent that a tap on the notification starts (e.g. its notificationId,
+        /// for a cold start with --notificationId).
+        /// </summary>
+        private static string TapExtras(PostedNotification posted)
+        {
+            var extras = posted.Notification.ContentIntent?.Intents.LastOrDefault()?.Extras;
+            return extras == null ? string.Empty : " (tap: " + string.Join(", ", extras.KeySet().Select(k => k + "=" + extras.GetString(k))) + ")";
         }
 
         private static double[] Numbers(string text)

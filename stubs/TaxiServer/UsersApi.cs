@@ -145,6 +145,8 @@ namespace TaxiServer
                     state.Users[user.User.Id] = user;
                 }
                 state.Log("user", $"PIN accepted: user {user.User.Id} ({user.User.Name}, {user.User.PhoneNumber})");
+                if (user.PushToken != null)
+                    state.Log("push", $"push token of {user.User.Id} (with the registration): {user.PushToken}");
                 return Json.Ok(new PinValidationResultDto { Success = true, User = user.User });
             });
 

@@ -77,6 +77,12 @@ namespace Android.App
         public static event EventHandler<string> StoreOpened;
 
         /// <summary>
+        /// Raised when an exception escapes the app's code on a service's worker thread (on a phone
+        /// the app's process dies).
+        /// </summary>
+        public static event EventHandler<Exception> Crashed;
+
+        /// <summary>
         /// Name of the installed app package (its assembly name).
         /// </summary>
         public static string PackageName => CurrentPackage.Name;
@@ -310,6 +316,7 @@ namespace Android.App
                         catch (TargetInvocationException ex)
                         {
                             Android.Util.Log.Error("AndroidRuntime", "FATAL EXCEPTION: main\nUnable to instantiate service " + type.FullName + ": " + ex.InnerException);
+                            OnCrashed(ex.InnerException);
                             ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
                             throw;
                         }
@@ -599,6 +606,11 @@ namespace Android.App
             {
                 return Stack.FirstOrDefault() == activity && activity.GetType().GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true;
             }
+        }
+
+        internal static void OnCrashed(Exception ex)
+        {
+            Crashed?.Invoke(null, ex);
         }
 
         internal static void OnServiceStopped(Service service)

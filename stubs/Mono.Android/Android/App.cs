@@ -371,6 +371,7 @@ namespace Android.App
                 catch (Exception ex)
                 {
                     Android.Util.Log.Error("AndroidRuntime", "FATAL EXCEPTION: " + Thread.CurrentThread.Name + "\n" + ex);
+                    AndroidDevice.OnCrashed(ex);
                     next.Done.SetException(ex);
                 }
             }

@@ -80,6 +80,7 @@ namespace Android.Gms.Gcm
                 catch (Exception ex)
                 {
                     Android.Util.Log.Error("AndroidRuntime", "FATAL EXCEPTION: GcmListenerService\n" + ex);
+                    AndroidDevice.OnCrashed(ex);
                     throw;
                 }
             });

@@ -77,10 +77,10 @@ namespace GartaVan.Droid
             // here, outside any try, and it is lost.
             var title = intent.Extras.GetString("title");
             var text = intent.Extras.GetString("text");
-            // int.Parse throws on a missing or non-numeric "type" or "target", so the message is
-            // dropped before it is stored.
-            var type = int.Parse(intent.Extras.GetString("type"));
-            var target = int.Parse(intent.Extras.GetString("target"));
+            // A message without a numeric "type" and "target" (e.g. the JSON "payload" form, which
+            // MessageListenerService takes) is dropped before it is stored.
+            if (!int.TryParse(intent.Extras.GetString("type"), out var type) || !int.TryParse(intent.Extras.GetString("target"), out var target))
+                return;
             var param = intent.Extras.GetString("param");
             CreateNotification(title, text,type,target,param, context);
         }
@@ -159,11 +159,12 @@ namespace GartaVan.Droid
                     PendingIntent resultPendingIntent = null;
 
                     // API 31 and above requires an explicit mutability flag on a PendingIntent;
-                    // older versions get OneShot instead.
+                    // older versions get OneShot instead. UpdateCurrent puts this message's id on
+                    // the pending intent that an earlier notification may still hold.
                     if ((int)Android.OS.Build.VERSION.SdkInt >= 31)
-                        resultPendingIntent = stackBuilder.GetPendingIntent(0, (int)PendingIntentFlags.Mutable);
+                        resultPendingIntent = stackBuilder.GetPendingIntent(0, (int)(PendingIntentFlags.Mutable | PendingIntentFlags.UpdateCurrent));
                     else
-                        resultPendingIntent = stackBuilder.GetPendingIntent(0, (int)PendingIntentFlags.OneShot);
+                        resultPendingIntent = stackBuilder.GetPendingIntent(0, (int)(PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent));
 
 
                     var builder = new Android.App.Notification.Builder(this).SetContentIntent(resultPendingIntent).SetContentTitle(title)

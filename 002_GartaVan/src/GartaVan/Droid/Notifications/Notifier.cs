@@ -59,13 +59,15 @@ namespace GartaVan.Droid.Notifications
 
                     PendingIntent pendingIntent = null;
 
+                    // UpdateCurrent puts this message's id on the pending intent that an earlier
+                    // notification may still hold.
                     if ((int)Build.VERSION.SdkInt >= 31)
                     {
-                        pendingIntent = stackBuilder.GetPendingIntent(0, (int)PendingIntentFlags.Mutable);
+                        pendingIntent = stackBuilder.GetPendingIntent(0, (int)(PendingIntentFlags.Mutable | PendingIntentFlags.UpdateCurrent));
                     }
                     else
                     {
-                        pendingIntent = stackBuilder.GetPendingIntent(0, (int)PendingIntentFlags.OneShot);
+                        pendingIntent = stackBuilder.GetPendingIntent(0, (int)(PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent));
                     }
 
                     Android.App.Notification.Builder builder = new Android.App.Notification.Builder(context)
