@@ -17,9 +17,10 @@ namespace GartaVan.Helpers
 		{
 			var carTypes = new ObservableCollection<CarTypeOption>();
 
-			// The options depend on the two-letter language of L10n.Locale(). Finnish gets an
-			// extra "Any" option and localized texts. English gets fixed texts and no "Any". Any
-			// other language leaves the collection empty.
+			// The options depend on the two-letter language of L10n.Locale(). Finnish gets
+			// localized texts, English fixed texts; both start with "Any", the type that
+			// OrderStateService picks for up to four passengers. Any other language leaves the
+			// collection empty.
 			switch (L10n.Locale().TwoLetterISOLanguageName)
 			{
 				case "fi":
@@ -60,6 +61,13 @@ namespace GartaVan.Helpers
 					});
 					break;
 				case "en":
+					carTypes.Add(new CarTypeOption
+					{
+						CarType = CarType.Any,
+						CarTypeName = L10n.Localize("CarTypeNameAny"),
+						Description = L10n.Localize("CarTypeDescriptionAny"),
+						Icon = "icons8_Address_Book_100px.png"
+					});
 					carTypes.Add(new CarTypeOption
 					{
 						CarType = CarType.Sedan,

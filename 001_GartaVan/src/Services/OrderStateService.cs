@@ -1384,6 +1384,8 @@ namespace GartaVan.Services
                     ServiceProviderViewModel spm = App.Context.Resolve<ServiceProviderViewModel>();
                     spm.SelectedProvider.Price = quote.Price;
                     spm.SetPrice(selectedServiceProvider, quote.Price);
+                    // The order page shows the quoted price as it shows a listed one.
+                    OnPropertyChanged(nameof(EstimatedCost));
                 }
             }
         }

@@ -48,7 +48,8 @@ namespace GartaVan.ViewModel
         #region Methods
         /// <summary>
         /// Reorders the collection in place with Move, so bound lists get move notifications
-        /// instead of a reset. Available providers always come first.
+        /// instead of a reset. Available providers always come first, then the closest, the cheapest
+        /// or the best rated.
         /// </summary>
         private void SortServiceProviders()
         {
@@ -65,7 +66,7 @@ namespace GartaVan.ViewModel
                     sorted = ServiceProviders.OrderBy(c => c.Available ? 0 : 1).ThenBy(c => c.Price).ToList();
                     break;
                 case ServiceProviderSortOption.Rating:
-                    sorted = ServiceProviders.OrderBy(c => c.Available ? 0 : 1).ThenBy(c => c.StarRating).ToList();
+                    sorted = ServiceProviders.OrderBy(c => c.Available ? 0 : 1).ThenByDescending(c => c.StarRating).ToList();
                     break;
                 // Cars, and any value outside the enum, leave the list empty, so the loop below
                 // does nothing and the current order stays.
