@@ -16,6 +16,11 @@ namespace GartaVan.Realms
         public string CommonPlaceName { get; set; }
         public string AddressDetails { get; set; }
         public bool IsFavorite { get; set; }
+        public string AddressString { get; set; }
+        public int AddressSource { get; set; }
+        public bool IsExternallyValid { get; set; }
+        public string ValidationText { get; set; }
+        public string GooglePlaceId { get; set; }
 
         public string FullAddress
         {

@@ -24,7 +24,12 @@ namespace GartaVan.Realms
 				AddressDetails = address.AddressDetails,
 				IsFavorite = address.IsFavorite,
 				Latitude = address.Latitude,
-				Longitude = address.Longitude
+				Longitude = address.Longitude,
+				AddressString = address.AddressString,
+				AddressSource = (int)address.AddressSource,
+				IsExternallyValid = address.IsExternallyValid,
+				ValidationText = address.ValidationText,
+				GooglePlaceId = address.GooglePlaceId
 			};
 		   
 			// Add only works inside an open write transaction on this realm, so callers must
@@ -49,7 +54,12 @@ namespace GartaVan.Realms
 				AddressDetails = addr.AddressDetails,
 				IsFavorite = addr.IsFavorite,
 				Latitude = addr.Latitude,
-				Longitude = addr.Longitude
+				Longitude = addr.Longitude,
+				AddressString = addr.AddressString,
+				AddressSource = (AddressSource)addr.AddressSource,
+				IsExternallyValid = addr.IsExternallyValid,
+				ValidationText = addr.ValidationText,
+				GooglePlaceId = addr.GooglePlaceId
 			};           
         }      
         

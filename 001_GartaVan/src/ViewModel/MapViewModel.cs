@@ -363,6 +363,7 @@ namespace GartaVan.ViewModel
                     RefreshTemplatesCollection();
                     break;
                 case nameof(OrderStateService.NewOrder):
+                    OrderStateService.FromTemplate = false;
                     CurrentAddress = new Address();
                     SetAddress?.Invoke(null, false);
                     RaiseStateProperties();
@@ -524,11 +525,14 @@ namespace GartaVan.ViewModel
             }
         }
 
+        /// <summary>
+        /// The address is shown on the map, also when the book was opened from the menu.
+        /// </summary>
         private async void UseAddress(Address address)
         {
             OrderStateService.FromTemplate = false;
             SetAddress?.Invoke(address, true);
-            await Navigation.PopAsync();
+            await Navigation.PopToRootAsync();
         }
 
         private async void UseTemplate(OrderTemplateRealm template)
