@@ -459,6 +459,9 @@ namespace AndroidHost
                 case Switch toggle:
                     texts.Add(toggle.IsToggled ? "on" : "off");
                     return;
+                case GartaVan.Helpers.StarRatingBar rating:
+                    texts.Add(rating.Rating.ToString(CultureInfo.InvariantCulture) + " stars");
+                    return;
             }
 
             foreach (var child in ((IElementController)element).LogicalChildren)
