@@ -5,7 +5,8 @@ namespace GartaVan.View.Behaviors
     /// <summary>
     /// Base of the entry validators: checks the text on every change, shows it red while it is
     /// not valid, and reports the result in IsValid. A behavior does not inherit the entry's
-    /// BindingContext, so it takes the entry's own for the IsValid binding.
+    /// BindingContext, so an IsValid binding in XAML has no source: the view models' validity
+    /// properties are get-only and compute their own rules.
     /// </summary>
     public abstract class ValidatorBehavior : Behavior<Entry>
     {
@@ -23,21 +24,13 @@ namespace GartaVan.View.Behaviors
         protected override void OnAttachedTo(Entry entry)
         {
             base.OnAttachedTo(entry);
-            BindingContext = entry.BindingContext;
-            entry.BindingContextChanged += OnEntryBindingContextChanged;
             entry.TextChanged += OnEntryTextChanged;
         }
 
         protected override void OnDetachingFrom(Entry entry)
         {
-            entry.BindingContextChanged -= OnEntryBindingContextChanged;
             entry.TextChanged -= OnEntryTextChanged;
             base.OnDetachingFrom(entry);
-        }
-
-        private void OnEntryBindingContextChanged(object sender, System.EventArgs e)
-        {
-            BindingContext = ((Entry)sender).BindingContext;
         }
 
         protected virtual void OnEntryTextChanged(object sender, TextChangedEventArgs e)
