@@ -398,7 +398,27 @@ namespace GartaVan.ViewModel
                     return;
             }
             CurrentAddress = collected ?? new Address();
-            SetAddress?.Invoke(collected != null && collected.IsExternallyValid ? collected : null, false);
+            if (collected != null && collected.IsExternallyValid)
+            {
+                SetAddress?.Invoke(collected, false);
+            }
+            else
+            {
+                SetAddress?.Invoke(null, false);
+                CenterOnPhone();
+            }
+        }
+
+        /// <summary>
+        /// With no address chosen yet, the map shows where the phone is, or where it last was.
+        /// </summary>
+        private async void CenterOnPhone()
+        {
+            var position = await geolocator.GetLastKnownLocationAsync() ?? App.lastPosition;
+            if (position != null)
+            {
+                SetPosition?.Invoke(new Position(position.Latitude, position.Longitude));
+            }
         }
 
         private void FollowOrder()
