@@ -27,7 +27,8 @@ namespace TaxiServer.Wire
         Received = 5,
         Accepted = 6,
         Handled = 7,
-        ReceivedAsPreBooked = 10
+        ReceivedAsPreBooked = 10,
+        WaitingForCardBalance = 16
     }
 
     internal enum ErrorType
@@ -37,6 +38,7 @@ namespace TaxiServer.Wire
         InvalidPaymentInstrument = 102,
         PaymentInstrumentHasNoCredit = 103,
         InvalidAddress = 111,
+        UserBlocked = 120,
         TaxiCardDoesntExist = 200,
         TaxiCardExpired = 201
     }

@@ -2,7 +2,9 @@
 // free cars, quote, create, cancel, status polls, receipt, trip feedback, payment change, message
 // to driver). Each status poll moves an order one step: received, searching, accepted (car
 // number), at customer, handled; an order whose pickup is 30 minutes or more ahead stays
-// pre-booked. Prices, distances and arrival times are computed from the order.
+// pre-booked. Prices, distances and arrival times are computed from the order. A taxi card whose
+// balance does not cover the fare leaves the trip waiting for card balance until the payment
+// instrument is changed.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -124,6 +126,11 @@ namespace TaxiServer
                 var providers = new List<ServiceProviderModel>();
                 lock (state.Sync)
                 {
+                    if (!string.IsNullOrEmpty(order.Id))
+                    {
+                        state.PricedOrders[order.Id] = order;
+                    }
+
                     foreach (var company in Companies)
                     {
                         var km = NearestCarKm(company, order.PickupAddress);
@@ -171,7 +178,8 @@ namespace TaxiServer
                 });
             });
 
-            // D3: stored under the id the app made; sending the same id again is the same order.
+            // D3: stored under the id the app made; sending the same id again is the same order. A
+            // user in DisabledUsers is refused (blocked).
             app.MapPost(Orders, async (HttpContext context) =>
             {
                 var order = await Json.ReadAsync<OrderDto>(context.Request);
@@ -182,7 +190,8 @@ namespace TaxiServer
                     return Json.Error(400, ErrorType.Validation, "order id missing");
 
                 var user = context.SignedUser();
-                OrderRecord record;
+                if (user.IsIn(state.Settings.DisabledUsers))
+                    return Json.Error(403, ErrorType.UserBlocked, "the user is blocked");
                 lock (state.Sync)
                 {
                     if (state.Orders.TryGetValue(order.Id, out var existing))
@@ -217,28 +226,14 @@ namespace TaxiServer
                             return Json.Error(400, ErrorType.PaymentInstrumentHasNoCredit, "the taxi card has no balance left");
                     }
 
-                    var km = RoadKm(order);
-                    record = new OrderRecord
-                    {
-                        Order = order,
-                        UserId = user.User.Id,
-                        Company = company,
-                        BookingNumber = state.NextNumber(),
-                        CarNumber = 100 + (int)(ServerState.StableHash(order.Id) % 900),
-                        RoadKm = km,
-                        Sum = order.Price > 0 ? order.Price : Price(company, order),
-                        PaymentInstrumentId = order.OrderPaymentInstrumentId,
-                    };
-                    state.Orders[order.Id] = record;
+                    Book(state, order, user.User.Id, company);
                 }
-                state.Log("order", $"{order.Id} from {order.Name}: {order.PickupAddress.Text()} -> {order.DestinationAddress?.Text() ?? "(no destination)"}, " +
-                    $"pickup {order.PickupTime:yyyy-MM-dd HH:mm zzz}, {order.NrOfPassengers} passenger(s), car {order.CarType}, {record.Company.Name}, " +
-                    string.Format(CultureInfo.InvariantCulture, "{0:0.0} km, {1:0.00} €", record.RoadKm, record.Sum) + (string.IsNullOrEmpty(order.Info) ? "" : $", notes: {order.Info}"));
                 return Results.Ok();
             });
 
-            // D5 cancel, and D5' (same URL) delete receipt: an order not yet handled is cancelled,
-            // a handled one is removed with its receipt.
+            // D5 cancel, and D5' (same URL) delete receipt: an order not yet passed on to the cars is
+            // cancelled; once the company is searching for a car or the car is on its way, the cancel
+            // is refused (the company must be called); a handled one is removed with its receipt.
             app.MapDelete(Orders + "/{orderId}", (HttpContext context, string orderId) =>
             {
                 lock (state.Sync)
@@ -250,6 +245,11 @@ namespace TaxiServer
                     {
                         state.Orders.Remove(orderId);
                         state.Log("order", $"{orderId} and its receipt deleted");
+                    }
+                    else if (!record.Cancelled && record.Step >= 1)
+                    {
+                        state.Log("order", $"{orderId} not cancelled: {Steps[record.Step]}");
+                        return Json.Error(409, ErrorType.Validation, "the order is with the cars; call the taxi company to cancel");
                     }
                     else if (!record.Cancelled)
                     {
@@ -288,7 +288,7 @@ namespace TaxiServer
                         statuses.Add(new OrderStatusDto
                         {
                             OrderId = orderId,
-                            OrderStatus = info.Status,
+                            OrderStatus = record.WaitingForBalance ? OrderStatus.WaitingForCardBalance : info.Status,
                             TaxiOrderStatusInfo = info,
                             OrderReceipt = Receipt(record, context.Request),
                         });
@@ -381,6 +381,11 @@ namespace TaxiServer
                     var instrument = state.PaymentInstruments.FirstOrDefault(p => p.Instrument.Id == change.PaymentInstrumentId && p.Instrument.UserId == user.User.Id);
                     if (change.PaymentInstrumentId != "0" && instrument == null)
                         return Json.Error(400, ErrorType.InvalidPaymentInstrument, "unknown payment instrument");
+                    // A trip waiting for card balance is paid with the new instrument: a taxi card
+                    // must cover the fare.
+                    if (record.WaitingForBalance && instrument?.Instrument.Type == PaymentType.TaxiCard && !Charge(state, instrument, record))
+                        return Json.Error(400, ErrorType.PaymentInstrumentHasNoCredit, "the taxi card's balance does not cover the fare");
+                    record.WaitingForBalance = false;
                     record.PaymentInstrumentId = change.PaymentInstrumentId;
                     record.Order.OrderPaymentInstrumentType = instrument?.Instrument.Type ?? PaymentType.PayInTaxi;
                 }
@@ -407,6 +412,29 @@ namespace TaxiServer
                 state.Log("driver", $"to car {record.CarNumber} ({record.Company.Name}), order {orderId}: {message.Message}");
                 return Results.Ok();
             });
+        }
+
+        /// <summary>
+        /// Takes the order for the company and logs it. Caller holds the lock.
+        /// </summary>
+        internal static OrderRecord Book(ServerState state, OrderDto order, string userId, Company company)
+        {
+            var record = new OrderRecord
+            {
+                Order = order,
+                UserId = userId,
+                Company = company,
+                BookingNumber = state.NextNumber(),
+                CarNumber = 100 + (int)(ServerState.StableHash(order.Id) % 900),
+                RoadKm = RoadKm(order),
+                Sum = order.Price > 0 ? order.Price : Price(company, order),
+                PaymentInstrumentId = order.OrderPaymentInstrumentId,
+            };
+            state.Orders[order.Id] = record;
+            state.Log("order", $"{order.Id} from {order.Name}: {order.PickupAddress.Text()} -> {order.DestinationAddress?.Text() ?? "(no destination)"}, " +
+                $"pickup {order.PickupTime:yyyy-MM-dd HH:mm zzz}, {order.NrOfPassengers} passenger(s), car {order.CarType}, {record.Company.Name}, " +
+                string.Format(CultureInfo.InvariantCulture, "{0:0.0} km, {1:0.00} €", record.RoadKm, record.Sum) + (string.IsNullOrEmpty(order.Info) ? "" : $", notes: {order.Info}"));
+            return record;
         }
 
         /// <summary>
@@ -598,8 +626,8 @@ namespace TaxiServer
         }
 
         /// <summary>
-        /// At the end of the trip: a receipt number, and the fare taken off a taxi card (one trip,
-        /// or the sum from a money balance). Caller holds the lock.
+        /// At the end of the trip: a receipt number, and the fare taken off a taxi card. Caller
+        /// holds the lock.
         /// </summary>
         private static void Finish(ServerState state, OrderRecord record)
         {
@@ -609,8 +637,24 @@ namespace TaxiServer
             var card = state.PaymentInstruments.FirstOrDefault(p => p.Instrument.Id == record.PaymentInstrumentId);
             if (card == null)
                 return;
-            card.ProductsLeft = Math.Max(0, card.ProductsLeft - (card.BalanceType == BalanceType.Trip ? 1000 : (int)(record.Sum * 1000)));
+            record.WaitingForBalance = !Charge(state, card, record);
+        }
+
+        /// <summary>
+        /// Takes the fare off a taxi card (one trip, or the sum from a money balance); false when
+        /// the balance does not cover it. Caller holds the lock.
+        /// </summary>
+        private static bool Charge(ServerState state, PaymentInstrumentRecord card, OrderRecord record)
+        {
+            var cost = card.BalanceType == BalanceType.Trip ? 1000 : (int)(record.Sum * 1000);
+            if (card.ProductsLeft < cost)
+            {
+                state.Log("billing", $"taxi card {card.Instrument.Detail}: balance too low for order {record.Order.Id}, waiting for card balance");
+                return false;
+            }
+            card.ProductsLeft -= cost;
             state.Log("billing", $"taxi card {card.Instrument.Detail}: {(card.BalanceType == BalanceType.Trip ? "1 trip" : record.Sum.ToString("0.00", CultureInfo.InvariantCulture) + " €")} used, {(card.ProductsLeft / 1000.0).ToString("0.##", CultureInfo.InvariantCulture)} left");
+            return true;
         }
 
         /// <summary>
@@ -623,7 +667,7 @@ namespace TaxiServer
             var order = record.Order;
             var start = record.StepTimes.TryGetValue(TaxiOrderStatus.AtCustomer, out var pickedUp) ? pickedUp : end;
             var type = order.OrderPaymentInstrumentType;
-            bool chargedFromInstrument = type == PaymentType.TaxiCard || type == PaymentType.AppPayment || type == PaymentType.PrePaid || type == PaymentType.CreditCard;
+            bool chargedFromInstrument = !record.WaitingForBalance && (type == PaymentType.TaxiCard || type == PaymentType.AppPayment || type == PaymentType.PrePaid || type == PaymentType.CreditCard);
             return new OrderReceiptDto
             {
                 Id = order.Id,

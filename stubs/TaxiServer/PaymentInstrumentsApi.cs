@@ -2,6 +2,7 @@
 // app payment cards) and a billing-service stand-in (the card web page register/redirect and
 // makepayment). The billing stand-in answers unpaid — the card page ends with responseCode=Cancel
 // and makepayment is refused — unless a test has called ServerState.SetBillingPaidForTests(true).
+// An accepted makepayment books the prepaid trip that was priced under its trip id.
 //
 // Taxi card rule (decided from the number sent, spaces and dashes ignored):
 //   all digits, 10-19 long, starting with 1  -> known card with a money balance: the last three
@@ -194,6 +195,22 @@ namespace TaxiServer
                     return Json.Error(402, ErrorType.InvalidPaymentInstrument, "payment refused by the billing service");
                 }
                 state.Log("billing", $"payment of {amount} for trip {payment.CustomerTripId} accepted, request {payment.RequestId}");
+                // The paid trip is booked as it was priced, with a company that takes prepaid bookings.
+                var user = context.SignedUser();
+                lock (state.Sync)
+                {
+                    if (!state.Orders.ContainsKey(payment.CustomerTripId) && state.PricedOrders.TryGetValue(payment.CustomerTripId, out var order) && order.UserId == user.User.Id)
+                    {
+                        var company = OrdersApi.Companies.FirstOrDefault(c => c.Serves(order) && c.Payments.Contains(AllowedPaymentfunctions.PrePayBooking));
+                        if (company != null)
+                        {
+                            order.PrePaid = true;
+                            order.OrderPaymentInstrumentType = PaymentType.PrePaid;
+                            order.Price = payment.PaymentAmountInCents / 100m;
+                            OrdersApi.Book(state, order, user.User.Id, company);
+                        }
+                    }
+                }
                 return Results.Ok();
             });
 

@@ -22,6 +22,8 @@ namespace TaxiServer
         internal readonly Dictionary<string, Registration> Registrations = new Dictionary<string, Registration>();
         internal readonly Dictionary<string, UserRecord> Users = new Dictionary<string, UserRecord>(StringComparer.OrdinalIgnoreCase);
         internal readonly Dictionary<string, OrderRecord> Orders = new Dictionary<string, OrderRecord>();
+        /// <summary>Orders the app asked free cars for, by trip id: a prepaid trip is booked from it once its payment is accepted.</summary>
+        internal readonly Dictionary<string, OrderDto> PricedOrders = new Dictionary<string, OrderDto>();
         internal readonly List<PaymentInstrumentRecord> PaymentInstruments = new List<PaymentInstrumentRecord>();
         /// <summary>Card web page visits: request id to the user id and the result the billing stand-in gave.</summary>
         internal readonly Dictionary<string, (string UserId, bool Ok)> CardRegistrations = new Dictionary<string, (string, bool)>();
@@ -227,6 +229,8 @@ namespace TaxiServer
         public int ReceiptNumber;
         public int? Rating;
         public string PaymentInstrumentId;
+        /// <summary>The taxi card's balance did not cover the fare at the end of the trip.</summary>
+        public bool WaitingForBalance;
         public readonly List<string> MessagesToDriver = new List<string>();
     }
 

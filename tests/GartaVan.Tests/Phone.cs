@@ -2,6 +2,7 @@
 // stand-in started in this process (or no server at all), and a host session that starts the app
 // and takes touch lines exactly as the AndroidHost prompt does.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -33,13 +34,13 @@ namespace GartaVan.Tests
 
         /// <summary>
         /// A new phone; with <paramref name="server"/> false the app's server address is a free port
-        /// that nothing listens on.
+        /// that nothing listens on. <paramref name="settings"/> are the server's settings.
         /// </summary>
-        public static async Task<Phone> StartAsync(bool server = true)
+        public static async Task<Phone> StartAsync(bool server = true, IDictionary<string, string> settings = null)
         {
             var deviceDir = Path.Combine(Path.GetTempPath(), "gartavan-test-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("GARTAVAN_DEVICE_DIR", deviceDir);
-            var host = server ? await TaxiServerHost.StartAsync("http://127.0.0.1:0/") : null;
+            var host = server ? await TaxiServerHost.StartAsync("http://127.0.0.1:0/", settings) : null;
             Environment.SetEnvironmentVariable("GARTAVAN_API_PATH", host?.BaseAddress ?? $"http://127.0.0.1:{FreePort()}/");
             return new Phone(host, deviceDir);
         }

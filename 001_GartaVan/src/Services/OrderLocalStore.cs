@@ -494,9 +494,8 @@ namespace GartaVan.Services
             using (var trans = Realm.BeginWrite())
             {
                 var orderRealm = Realm.Find<OrderRealm>(orderId);
-                // This always makes a new payment instrument object from pi rather than updating
-                // the linked one.
-                orderRealm.SelectedPaymentInstrument = pi.ToRealm(Realm);
+                // A stored instrument is linked as it is; only one not stored yet is added from pi.
+                orderRealm.SelectedPaymentInstrument = Realm.Find<PaymentInstrumentRealm>(pi.Id) ?? pi.ToRealm(Realm);
                 trans.Commit();
             }
         }

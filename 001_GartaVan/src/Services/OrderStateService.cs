@@ -770,7 +770,10 @@ namespace GartaVan.Services
         public void CompleteOrder(Order order)
         {
             // This is the same completion sequence CreateOrder runs after a successful send: save
-            // the template, mark the order as ordered, then start polling.
+            // the template, mark the order as ordered, then start polling. The order is made
+            // current and stored first, which CreateOrder does before sending.
+            CurrentOrder = order;
+            orderService.Insert(order);
             AddOrderTemplate();
 
             order.Status = OrderStatus.Ordered;
@@ -1651,18 +1654,19 @@ namespace GartaVan.Services
 
             if (CustomerTripId == receipt.Id)
             {
-                // The main page is replaced, so this must run on the UI thread. Receipts can also
-                // arrive through the messaging subscription.
-                Device.BeginInvokeOnMainThread(() =>
+                // The navigation stack changes, so this must run on the UI thread. Receipts can
+                // also arrive through the messaging subscription.
+                Device.BeginInvokeOnMainThread(async () =>
                 {
                     OrderState = OrderState.OrderIsHandled;
                     GartaVan.View.Receipt rt = App.Context.Resolve<GartaVan.View.Receipt>();
                     NavigationPage.SetHasBackButton(rt, false);
                     rt.ViewModel.Receipt = receipt;
                     rt.ViewModel.CanGoToThankyouPage = true;
-                    // The receipt page becomes the root of a new navigation page, which drops the
-                    // navigation stack and lets the receipt push the pages that follow it.
-                    Xamarin.Forms.Application.Current.MainPage = new NavigationPage(rt);
+                    // The stack is dropped down to the map and the receipt is pushed on it, so the
+                    // pages that follow the receipt go back to the map for a new order.
+                    await Navigation.PopToRootAsync();
+                    await Navigation.PushAsync(rt);
                 });
             }
         }

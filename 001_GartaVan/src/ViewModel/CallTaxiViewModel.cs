@@ -57,9 +57,11 @@ namespace GartaVan.ViewModel
 				if (string.Equals(phoneNumber, value, StringComparison.Ordinal)) return;
 				phoneNumber = value;
 				// CanCall and CannotCall depend on the phone number, so both are re-raised
-				// whenever it changes.
+				// whenever it changes, and the two commands that they enable are re-checked.
 				OnPropertyChanged("CanCall");
 				OnPropertyChanged("CannotCall");
+				(MakeCallCommand as Command)?.ChangeCanExecute();
+				(NewOrderCommand as Command)?.ChangeCanExecute();
 				OnPropertyChanged(nameof(PhoneNumber));
 			}
 		}

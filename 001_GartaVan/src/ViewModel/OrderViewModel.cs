@@ -317,6 +317,13 @@ namespace GartaVan.ViewModel
                     };
 
                     var paymentResponseResult = await paymentService.CreateCardPaymentAsync(paymentModel);
+                    // The server books a paid trip with its payment, so the order is sent: it is
+                    // completed here as CreateOrder completes a sent order, and the map follows it.
+                    if (paymentResponseResult)
+                    {
+                        orderStateService.CompleteOrder(order);
+                        await Navigation.PopAsync();
+                    }
                 }
                 
 
