@@ -2,9 +2,9 @@
 // free cars, quote, create, cancel, status polls, receipt, trip feedback, payment change, message
 // to driver). Each status poll moves an order one step: received, searching, accepted (car
 // number), at customer, handled; an order whose pickup is 30 minutes or more ahead stays
-// pre-booked. Prices, distances and arrival times are computed from the order. A taxi card whose
-// balance does not cover the fare leaves the trip waiting for card balance until the payment
-// instrument is changed.
+// pre-booked. Prices, distances and arrival times are computed from the order. A cancel is
+// refused once the company is searching for a car. A taxi card whose balance does not cover the
+// fare leaves the trip waiting for card balance until the payment instrument is changed.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -417,7 +417,7 @@ namespace TaxiServer
         /// <summary>
         /// Takes the order for the company and logs it. Caller holds the lock.
         /// </summary>
-        internal static OrderRecord Book(ServerState state, OrderDto order, string userId, Company company)
+        internal static void Book(ServerState state, OrderDto order, string userId, Company company)
         {
             var record = new OrderRecord
             {
@@ -434,7 +434,6 @@ namespace TaxiServer
             state.Log("order", $"{order.Id} from {order.Name}: {order.PickupAddress.Text()} -> {order.DestinationAddress?.Text() ?? "(no destination)"}, " +
                 $"pickup {order.PickupTime:yyyy-MM-dd HH:mm zzz}, {order.NrOfPassengers} passenger(s), car {order.CarType}, {record.Company.Name}, " +
                 string.Format(CultureInfo.InvariantCulture, "{0:0.0} km, {1:0.00} €", record.RoadKm, record.Sum) + (string.IsNullOrEmpty(order.Info) ? "" : $", notes: {order.Info}"));
-            return record;
         }
 
         /// <summary>

@@ -20,15 +20,18 @@ namespace GartaVan.Tests
     {
         /// <summary>
         /// On the map of a registered user: picks the pickup and the destination and opens the
-        /// order page.
+        /// order page. After typing, the user waits for the search that follows the typing (a tap
+        /// on a suggestion before it is overwritten by it).
         /// </summary>
         internal static string BuildOrder(Phone phone)
         {
             phone.Touch("type", "[AddressEntry]", "Mannerheimintie 10");
+            phone.Session.Send("wait 0.5");
             phone.Touch("tap", "Row \"Mannerheimintie 10, Helsinki");
             phone.Touch("tap", "\"Confirm order\"");
             phone.Touch("tap", "\"Destination address\" (tap)");
             phone.Touch("type", "[AddressEntry]", "Aleksanterinkatu 52");
+            phone.Session.Send("wait 0.5");
             phone.Touch("tap", "Row \"Aleksanterinkatu 52, Helsinki");
             return phone.Touch("tap", "\"Confirm order\"");
         }
@@ -45,17 +48,25 @@ namespace GartaVan.Tests
         }
 
         /// <summary>
-        /// Lets the app run (its status polling) until the screen shows the text.
+        /// Lets the app run (its status polling) until the condition holds, at most 40 seconds.
         /// </summary>
-        internal static string WaitFor(Phone phone, string text, int seconds = 40)
+        internal static void Until(Phone phone, Func<bool> done, string what)
         {
-            var until = DateTime.UtcNow.AddSeconds(seconds);
-            while (!phone.Session.Screen.Contains(text) && DateTime.UtcNow < until)
+            var until = DateTime.UtcNow.AddSeconds(40);
+            while (!done() && DateTime.UtcNow < until)
             {
                 phone.Session.Send("wait 0.3");
             }
 
-            Assert.Contains(text, phone.Session.Screen);
+            Assert.True(done(), what + "\n" + phone.Session.Screen);
+        }
+
+        /// <summary>
+        /// Lets the app run until the screen shows the text.
+        /// </summary>
+        internal static string WaitFor(Phone phone, string text)
+        {
+            Until(phone, () => phone.Session.Screen.Contains(text), text);
             return phone.Session.Screen;
         }
 
@@ -224,8 +235,8 @@ namespace GartaVan.Tests
             WaitFor(phone, "\"Message to driver\"");
             var screen = phone.Touch("tap", "\"Message to driver\"");
             Assert.Contains("=== SendMessage", screen);
-            Assert.Contains("(disabled)", phone.Touch("type", "Editor", " "));
-            screen = phone.Touch("type", "Editor", new string('x', 505));
+            Assert.Contains("Button \"Send message\" (disabled)", phone.Touch("type", "Editor", " "));
+            phone.Touch("type", "Editor", new string('x', 505));
             phone.Touch("tap", "Button \"Send");
             Assert.True(Logged(phone, ": " + new string('x', 500)));
             Assert.False(Logged(phone, new string('x', 501)));

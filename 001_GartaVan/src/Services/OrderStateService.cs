@@ -1658,8 +1658,15 @@ namespace GartaVan.Services
                 // also arrive through the messaging subscription.
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    OrderState = OrderState.OrderIsHandled;
                     GartaVan.View.Receipt rt = App.Context.Resolve<GartaVan.View.Receipt>();
+                    // The receipt comes with the push at the end of the trip and again from the
+                    // status loop; the one already shown is not shown again over the pages after it.
+                    if (rt.ViewModel.Receipt?.Id == receipt.Id)
+                    {
+                        return;
+                    }
+
+                    OrderState = OrderState.OrderIsHandled;
                     NavigationPage.SetHasBackButton(rt, false);
                     rt.ViewModel.Receipt = receipt;
                     rt.ViewModel.CanGoToThankyouPage = true;

@@ -82,6 +82,11 @@ namespace Android.Gms.Gcm
                     Android.Util.Log.Error("AndroidRuntime", "FATAL EXCEPTION: GcmListenerService\n" + ex);
                     throw;
                 }
+                finally
+                {
+                    // Like the real service, it stops once it has handled the message.
+                    AndroidDevice.OnServiceStopped(this);
+                }
             });
         }
     }
