@@ -83,6 +83,11 @@ namespace Android.Gms.Gcm
                     AndroidDevice.OnCrashed(ex);
                     throw;
                 }
+                finally
+                {
+                    // Like the real service, it stops once it has handled the message.
+                    AndroidDevice.OnServiceStopped(this);
+                }
             });
         }
     }
