@@ -139,22 +139,14 @@ namespace GartaVan.Tests
         {
             var settings = new Dictionary<string, string> { ["TaxiServer:AppPaymentDisabled"] = "true", ["TaxiServer:TripSharingDisabled"] = "true" };
             await using var phone = await Phone.StartAsync(settings: settings);
-            try
-            {
-                phone.StartRegistered();
-                // The switches come with the check the app makes as it starts.
-                phone.Restart();
-                var screen = MapTests.ReachOrderPage(phone);
-                Assert.DoesNotContain("Allow sharing", screen);
-                screen = phone.Touch("tap", "\"Payment\" (tap)");
-                Assert.Contains("=== OrderPage", screen);
-                Assert.Equal("Paying in the app is not available right now.", ToastNotificatorImplementation.Shown.Last().Description);
-            }
-            finally
-            {
-                GartaVan.App.AppPaymentDisabled = false;
-                GartaVan.App.SharingAllowedDisabled = false;
-            }
+            phone.StartRegistered();
+            // The switches come with the check the app makes as it starts.
+            phone.Restart();
+            var screen = MapTests.ReachOrderPage(phone);
+            Assert.DoesNotContain("Allow sharing", screen);
+            screen = phone.Touch("tap", "\"Payment\" (tap)");
+            Assert.Contains("=== OrderPage", screen);
+            Assert.Equal("Paying in the app is not available right now.", ToastNotificatorImplementation.Shown.Last().Description);
         }
 
         private static string PickPickupTime(Phone phone, DateTime time)

@@ -38,6 +38,7 @@ namespace GartaVan.Tests
         /// </summary>
         public static async Task<Phone> StartAsync(bool server = true, IDictionary<string, string> settings = null)
         {
+            NewProcess();
             var deviceDir = Path.Combine(Path.GetTempPath(), "gartavan-test-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("GARTAVAN_DEVICE_DIR", deviceDir);
             var host = server ? await TaxiServerHost.StartAsync("http://127.0.0.1:0/", settings) : null;
@@ -78,8 +79,21 @@ namespace GartaVan.Tests
         public string Restart(string notificationId = null)
         {
             this.Session.Dispose();
+            NewProcess();
             this.Session = new HostSession();
             return this.Session.Start(notificationId);
+        }
+
+        /// <summary>
+        /// The app's process-wide switches as a new process of the app has them; start-up only
+        /// turns them on.
+        /// </summary>
+        private static void NewProcess()
+        {
+            App.IsRunning = false;
+            App.AppPaymentDisabled = false;
+            App.SharingAllowedDisabled = false;
+            App.PayAtTaxiDisabled = false;
         }
 
         public async ValueTask DisposeAsync()

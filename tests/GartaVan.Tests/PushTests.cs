@@ -79,8 +79,6 @@ namespace GartaVan.Tests
             phone.Session.Send("home");
             phone.Session.Send("push title=Card;text=Card blocked;type=1;target=3");
             var notificationId = AndroidDevice.Notifications.Last().Notification.ContentIntent.Intents.Last().GetStringExtra("notificationId");
-            // A cold start is a new process, where the app has not run yet.
-            GartaVan.App.IsRunning = false;
             Assert.Contains("=== PaymentSettings", phone.Restart(notificationId));
             Assert.Empty(phone.Session.Crashes);
         }

@@ -33,7 +33,10 @@ namespace GartaVan.Tests
             phone.Touch("type", "[AddressEntry]", "Aleksanterinkatu 52");
             phone.Session.Send("wait 0.5");
             phone.Touch("tap", "Row \"Aleksanterinkatu 52, Helsinki");
-            return phone.Touch("tap", "\"Confirm order\"");
+            phone.Touch("tap", "\"Confirm order\"");
+            phone.Touch("tap", "\"Cost estimate\" (tap)");
+            phone.Touch("tap", "Row \"Taksi Aalto\"");
+            return phone.Touch("tap", "Button \"Continue order\"");
         }
 
         /// <summary>
@@ -250,7 +253,7 @@ namespace GartaVan.Tests
             await using var phone = await Phone.StartAsync();
             phone.StartRegistered();
             BuildOrder(phone);
-            phone.Touch("tap", "\"Pay at the taxi\" (tap)");
+            phone.Touch("tap", "\"Payment\" (tap)");
             phone.Touch("tap", "Row \"PREPAID");
 
             // The billing stand-in answers unpaid: the card page cancels and nothing is sent.

@@ -421,10 +421,14 @@ namespace GartaVan.ViewModel
             }
         }
 
+        /// <summary>
+        /// The status loop runs on the UI thread, like the status messages, so the map takes the
+        /// statuses in the order they come.
+        /// </summary>
         private void FollowOrder()
         {
             var orderId = OrderStateService.CustomerTripId;
-            Task.Run(() => OrderStateService.GetServerTaxiStatusInfoAndReceipt(orderId));
+            _ = OrderStateService.GetServerTaxiStatusInfoAndReceipt(orderId);
         }
 
         #endregion
