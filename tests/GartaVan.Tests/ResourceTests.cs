@@ -36,7 +36,7 @@ namespace GartaVan.Tests
                 .Distinct()
                 .ToList();
             Assert.True(keys.Count > 80);
-            Assert.Empty(keys.Where(key => string.IsNullOrEmpty(L10n.Localize(key))));
+            Assert.DoesNotContain(keys, key => string.IsNullOrEmpty(L10n.Localize(key)));
             Assert.Empty(phone.Session.Crashes);
         }
     }
