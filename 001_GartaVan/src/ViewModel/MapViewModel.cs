@@ -422,8 +422,8 @@ namespace GartaVan.ViewModel
         }
 
         /// <summary>
-        /// The status loop runs on the UI thread, like the status messages, so the map takes the
-        /// statuses in the order they come.
+        /// The status loop runs on the UI thread, like the status messages of OrderService's loop;
+        /// each shows what its own poll got, so two close statuses may show in either order.
         /// </summary>
         private void FollowOrder()
         {
