@@ -1,10 +1,11 @@
 // Stand-in for the taxi company's backend: the taxi companies and the order calls (validation,
 // free cars, quote, create, cancel, status polls, receipt, trip feedback, payment change, message
-// to driver). Each status poll moves an order one step: received, searching, accepted (car
-// number), at customer, handled; an order whose pickup is 30 minutes or more ahead stays
-// pre-booked. Prices, distances and arrival times are computed from the order. A cancel is
-// refused once the company is searching for a car. A taxi card whose balance does not cover the
-// fare leaves the trip waiting for card balance until the payment instrument is changed.
+// to driver). An order moves by time, each status lasting StatusSeconds (appsettings.json):
+// received, searching, accepted (car number), at customer, handled; an order whose pickup is 30
+// minutes or more ahead stays pre-booked until then. Prices, distances and arrival times are
+// computed from the order. A cancel is refused once the company is searching for a car. A taxi
+// card whose balance does not cover the fare leaves the trip waiting for card balance until the
+// payment instrument is changed.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -60,7 +61,7 @@ namespace TaxiServer
                 CarModel = "Tesla Model S", Payments = new[] { AllowedPaymentfunctions.PayInTaxi, AllowedPaymentfunctions.PayUsingFixedPrice } },
         };
 
-        /// <summary>The statuses an order goes through, one per poll.</summary>
+        /// <summary>The statuses an order goes through, each lasting StatusSeconds.</summary>
         public static readonly TaxiOrderStatus[] Steps =
         {
             TaxiOrderStatus.OrderIsReceived,
@@ -241,6 +242,7 @@ namespace TaxiServer
                     var record = Find(state, context, orderId);
                     if (record == null)
                         return Json.Error(404, ErrorType.Validation, "unknown order");
+                    Advance(state, record);
                     if (Current(record) == TaxiOrderStatus.OrderIsHandled)
                     {
                         state.Orders.Remove(orderId);
@@ -260,7 +262,7 @@ namespace TaxiServer
                 return Results.Ok();
             });
 
-            // D6: one poll, one step.
+            // D6: the order's status at this moment.
             app.MapGet(Orders + "/{orderId}/status", (HttpContext context, string orderId) =>
             {
                 lock (state.Sync)
@@ -272,7 +274,7 @@ namespace TaxiServer
                 }
             });
 
-            // D7: the batch poll at the app's start; each known order moves one step too.
+            // D7: the batch poll at the app's start: each known order's status at this moment.
             app.MapPost(Orders + "/status", async (HttpContext context) =>
             {
                 var query = await Json.ReadAsync<OrderStatusRequestDto>(context.Request);
@@ -405,6 +407,7 @@ namespace TaxiServer
                     record = Find(state, context, orderId);
                     if (record == null)
                         return Json.Error(404, ErrorType.Validation, "unknown order");
+                    Advance(state, record);
                     if (record.Cancelled || Current(record) == TaxiOrderStatus.OrderIsHandled)
                         return Json.Error(400, ErrorType.Validation, "the order is no longer active");
                     record.MessagesToDriver.Add(message.Message);
@@ -434,6 +437,7 @@ namespace TaxiServer
             state.Log("order", $"{order.Id} from {order.Name}: {order.PickupAddress.Text()} -> {order.DestinationAddress?.Text() ?? "(no destination)"}, " +
                 $"pickup {order.PickupTime:yyyy-MM-dd HH:mm zzz}, {order.NrOfPassengers} passenger(s), car {order.CarType}, {record.Company.Name}, " +
                 string.Format(CultureInfo.InvariantCulture, "{0:0.0} km, {1:0.00} €", record.RoadKm, record.Sum) + (string.IsNullOrEmpty(order.Info) ? "" : $", notes: {order.Info}"));
+            Advance(state, record);
         }
 
         /// <summary>
@@ -543,35 +547,38 @@ namespace TaxiServer
         }
 
         /// <summary>
-        /// Answers a status poll and moves the order one step (it stays pre-booked while its
-        /// pickup is 30 minutes or more ahead, and stays handled or cancelled at the end).
-        /// Caller holds the lock.
+        /// Moves the order to the status its time gives: received once booked (a pre-booked order
+        /// once its pickup is less than 30 minutes ahead), then one status every StatusSeconds up
+        /// to handled; a cancelled order stays where it was. Caller holds the lock.
+        /// </summary>
+        private static void Advance(ServerState state, OrderRecord record)
+        {
+            var now = DateTimeOffset.Now;
+            if (record.Cancelled || (record.Step < 0 && record.Order.PickupTime >= now.AddMinutes(30)))
+                return;
+            record.Received ??= now;
+            var seconds = state.Settings.StatusSeconds;
+            var due = Math.Min(Steps.Length - 1, (int)((now - record.Received.Value).TotalSeconds / seconds));
+            while (record.Step < due)
+            {
+                record.Step++;
+                record.StepTimes[Steps[record.Step]] = record.Received.Value.AddSeconds(record.Step * seconds);
+                state.Log("order", $"{record.Order.Id}: {Steps[record.Step]}" + (Steps[record.Step] == TaxiOrderStatus.OrderIsAccepted ? $", car {record.CarNumber}" : ""));
+                if (Steps[record.Step] == TaxiOrderStatus.OrderIsHandled)
+                    Finish(state, record);
+            }
+        }
+
+        /// <summary>
+        /// Answers a status poll with the order's status at this moment. Caller holds the lock.
         /// </summary>
         private static TaxiOrderStatusInfoDto Poll(ServerState state, OrderRecord record)
         {
             var order = record.Order;
-            var now = DateTimeOffset.Now;
-            TaxiOrderStatus status;
-            if (record.Cancelled)
-            {
-                status = TaxiOrderStatus.OrderIsCancelled;
-            }
-            else if (record.Step < 0 && order.PickupTime >= now.AddMinutes(30))
-            {
-                status = TaxiOrderStatus.OrderIsReceivedAsPreBooked;
-            }
-            else
-            {
-                if (record.Step < Steps.Length - 1)
-                {
-                    record.Step++;
-                    record.StepTimes[Steps[record.Step]] = now;
-                    state.Log("order", $"{order.Id}: {Steps[record.Step]}" + (Steps[record.Step] == TaxiOrderStatus.OrderIsAccepted ? $", car {record.CarNumber}" : ""));
-                    if (Steps[record.Step] == TaxiOrderStatus.OrderIsHandled)
-                        Finish(state, record);
-                }
-                status = Steps[record.Step];
-            }
+            Advance(state, record);
+            var status = record.Cancelled ? TaxiOrderStatus.OrderIsCancelled
+                : record.Step < 0 ? TaxiOrderStatus.OrderIsReceivedAsPreBooked
+                : Steps[record.Step];
 
             var pickup = order.PickupAddress;
             var info = new TaxiOrderStatusInfoDto

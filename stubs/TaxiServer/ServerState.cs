@@ -172,6 +172,8 @@ namespace TaxiServer
         public IReadOnlyList<string> DeletedUsers => this.List("DeletedUsers");
         public IReadOnlyList<string> DisabledUsers => this.List("DisabledUsers");
         public IReadOnlyList<string> DeletedDevices => this.List("DeletedDevices");
+        /// <summary>How many seconds each status of a sent order lasts (default 20).</summary>
+        public int StatusSeconds => this.configuration.GetValue("TaxiServer:StatusSeconds", 20);
 
         private bool Bool(string name, bool defaultValue)
         {
@@ -220,8 +222,10 @@ namespace TaxiServer
         public Company Company;
         public int BookingNumber;
         public int CarNumber;
-        /// <summary>Index into OrdersApi.Steps of the status last reported; -1 before the first poll.</summary>
+        /// <summary>Index into OrdersApi.Steps of the status reached; -1 while pre-booked.</summary>
         public int Step = -1;
+        /// <summary>When the order was received (a pre-booked one: 30 minutes before its pickup at the latest); the statuses follow from it.</summary>
+        public DateTimeOffset? Received;
         public readonly Dictionary<TaxiOrderStatus, DateTimeOffset> StepTimes = new Dictionary<TaxiOrderStatus, DateTimeOffset>();
         public bool Cancelled;
         public double RoadKm;

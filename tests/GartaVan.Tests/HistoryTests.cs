@@ -63,6 +63,7 @@ namespace GartaVan.Tests
             Assert.Contains("=== OrderBookedConfirmation", screen);
             screen = phone.Touch("tap", "Button \"Follow the order\"");
             Assert.Contains("The order is received as a pre-booking", screen);
+            Assert.Matches("pins: \"Pickup\" at [\\d.,]+\n", screen);
 
             // A pre-booked order is kept; a finished one opens its details and can be deleted.
             OpenHistory(phone);

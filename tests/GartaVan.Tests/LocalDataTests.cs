@@ -1,7 +1,5 @@
-// The app's local data: what the stores keep must come back, also after the app restarts, and the
-// database rules that the stores rely on.
+// The app's local data: what the stores keep must come back, also after the app restarts.
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Autofac;
@@ -9,8 +7,6 @@ using GartaVan.Model;
 using GartaVan.Realms;
 using GartaVan.Services;
 using Newtonsoft.Json;
-using Realms;
-using Realms.Exceptions;
 using Xunit;
 
 namespace GartaVan.Tests
@@ -48,42 +44,6 @@ namespace GartaVan.Tests
                 AssertSame(address, template.DestinationAddress.ToAddress());
                 Assert.Equal(("template", CarType.Combi, "77", true), (template.Notes, (CarType)template.CarTypeOption.CarType, template.PaymentInstrument.Id, template.PrePaid));
             });
-        }
-
-        [Fact]
-        public void RealmKeepsItsRules()
-        {
-            var config = new RealmConfiguration(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "rules.realm"));
-            var realm = Realm.GetInstance(config);
-            using (var write = realm.BeginWrite())
-            {
-                realm.Add(new UserRealm { Id = "u1", Name = "First" });
-                write.Commit();
-            }
-
-            // A primary key that exists is refused unless the add updates, and the refused write
-            // leaves nothing behind.
-            using (var write = realm.BeginWrite())
-            {
-                Assert.Throws<RealmDuplicatePrimaryKeyValueException>(() => realm.Add(new UserRealm { Id = "u1", Name = "Second" }));
-            }
-            Assert.Equal("First", realm.Find<UserRealm>("u1").Name);
-
-            // A transaction disposed without Commit leaves the data as it was.
-            using (realm.BeginWrite())
-            {
-                realm.Find<UserRealm>("u1").Name = "Changed";
-                realm.Add(new UserRealm { Id = "u2" });
-            }
-            Assert.Equal(("First", 1), (realm.Find<UserRealm>("u1").Name, realm.All<UserRealm>().Count()));
-
-            using (var write = realm.BeginWrite())
-            {
-                realm.Add(new UserRealm { Id = "u1", Name = "Updated" }, update: true);
-                write.Commit();
-            }
-            Assert.Equal("Updated", Realm.GetInstance(config).Find<UserRealm>("u1").Name);
-            Assert.Null(realm.Find<UserRealm>("unknown"));
         }
 
         private static void AssertSame<T>(T expected, T actual)

@@ -115,9 +115,16 @@ namespace GartaVan.Tests
             Assert.Contains("=== MapView", screen);
             Assert.Equal(pickup, EntryText(screen));
 
+            // A favourite saved in an earlier run of the app is deleted in a later one.
+            var book = TripTests.Nth(phone, "Button \"w\"", 1);
             phone.Touch("tap", "Button \"w\"");
-            screen = phone.Touch("delete", $"Row \"{street}\"");
+            var row = TripTests.Nth(phone, $"Row \"{street}\"", 1);
+            phone.Session.Send("back");
+            screen = phone.RunInAnotherProcess("tap " + book, "delete " + row);
+            screen = screen.Substring(screen.LastIndexOf("> delete"));
+            Assert.Contains("=== AddressBook", screen);
             Assert.DoesNotContain("Row ", screen);
+            phone.Touch("tap", "Button \"w\"");
             phone.Touch("tap", "Button \"Templates\"");
             screen = phone.Touch("delete", "Row \"p\"");
             Assert.DoesNotContain("Row ", screen);

@@ -49,10 +49,16 @@ namespace GartaVan.Tests
                 AddCard(phone, number);
             }
 
+            lock (phone.Server.State.Sync)
+            {
+                // After a trip of 20.40 €.
+                phone.Server.State.PaymentInstruments.Single(p => p.CardNumber.EndsWith("0125")).ProductsLeft = 104600;
+            }
+
             phone.Session.Send("back");
             phone.Session.Send("back");
             var screen = OpenPayments(phone);
-            Assert.Contains("Row \"Taxi card, money\" | \"Balance left: 125 €\" | \"off\" (swipe: Delete)", screen);
+            Assert.Contains("Row \"Taxi card, money\" | \"Balance left: 104.6 €\" | \"off\" (swipe: Delete)", screen);
             Assert.Contains("Row \"Taxi card, trips\" | \"Trips left: 5\" | \"off\" (swipe: Delete)", screen);
             Assert.Contains("Row \"Taxi card, money\" | \"No balance left \" | \"off\" (disabled) (swipe: Delete)", screen);
             Assert.Contains("Row \"Taxi card, trips\" | \"No trips left \" | \"off\" (disabled) (swipe: Delete)", screen);

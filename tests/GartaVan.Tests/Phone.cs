@@ -3,6 +3,7 @@
 // and takes touch lines exactly as the AndroidHost prompt does.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -34,10 +35,13 @@ namespace GartaVan.Tests
 
         /// <summary>
         /// A new phone; with <paramref name="server"/> false the app's server address is a free port
-        /// that nothing listens on. <paramref name="settings"/> are the server's flags.
+        /// that nothing listens on. <paramref name="settings"/> are the server's flags; each status
+        /// of an order lasts 6 seconds, longer than the app's 5-second poll.
         /// </summary>
         public static async Task<Phone> StartAsync(bool server = true, IDictionary<string, string> settings = null)
         {
+            settings = new Dictionary<string, string>(settings ?? new Dictionary<string, string>());
+            settings.TryAdd("TaxiServer:StatusSeconds", "6");
             NewProcess();
             var deviceDir = Path.Combine(Path.GetTempPath(), "gartavan-test-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("GARTAVAN_DEVICE_DIR", deviceDir);
@@ -82,6 +86,26 @@ namespace GartaVan.Tests
             NewProcess();
             this.Session = new HostSession();
             return this.Session.Start(notificationId);
+        }
+
+        /// <summary>
+        /// Closes the app and runs the touches in it as another process (the AndroidHost program on
+        /// the same phone storage), as a later run of the app; then starts it here again. Returns
+        /// what the other process printed.
+        /// </summary>
+        public string RunInAnotherProcess(params string[] touches)
+        {
+            this.Session.Dispose();
+            var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "AndroidHost.dll")) { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+            using var process = Process.Start(start);
+            var log = process.StandardError.ReadToEndAsync();
+            process.StandardInput.Write(string.Join("\n", touches) + "\n");
+            process.StandardInput.Close();
+            var output = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+            Assert.True(process.ExitCode == 0, output + log.Result);
+            this.Restart();
+            return output;
         }
 
         /// <summary>

@@ -1,6 +1,6 @@
 // Issue 10: sending the order and following the trip (confirm, status on the map, pre-booked,
 // cancel, message to the driver, receipt and rating, new order, prepay), by touch against the
-// server stand-in, which moves an order one status a poll (both of the app's polling loops poll).
+// server stand-in, which moves an order one status every StatusSeconds (6 s in the tests).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -109,8 +109,7 @@ namespace GartaVan.Tests
         {
             await using var phone = await Phone.StartAsync();
             phone.StartRegistered();
-            // The map's state line as it changes (a status can last only until the other loop's
-            // poll, so the screen alone may miss one).
+            // The map's state line as it changes (the screen is read only between touches).
             var map = App.Context.Resolve<MapViewModel>();
             var states = new List<string>();
             map.PropertyChanged += (sender, args) =>
@@ -134,8 +133,7 @@ namespace GartaVan.Tests
             var expected = new[] { "The order is received", "Searching for a car", $"The order is accepted, Car {car}, Arrival time ", $"The taxi is at the pickup address, Car {car}", "The order is handled" };
             lock (states)
             {
-                // Each loop shows what its own poll got, so two close statuses may show in either order.
-                Assert.True(expected.All(e => states.Any(s => s.StartsWith(e))), string.Join("\n", states));
+                Assert.Equal(expected, states.Select(s => expected.FirstOrDefault(e => s.StartsWith(e))).Where(e => e != null));
             }
 
             screen = PushReceipt(phone, orderId);
@@ -187,6 +185,7 @@ namespace GartaVan.Tests
             screen = phone.Touch("tap", "Button \"Order a new taxi\"");
             Assert.Contains("=== MapView", screen);
             Assert.Contains("placeholder \"Pickup address\"", screen);
+            Assert.Contains("pins: none", screen);
             Assert.Empty(phone.Session.Crashes);
         }
 

@@ -31,10 +31,18 @@ namespace GartaVan.Model
         public string Id
         {
             // Derived on every read from FullAddress, so it changes whenever the place name,
-            // street, number, suffix, city or country changes. string.GetHashCode can differ
-            // between processes on some runtimes, so this value may not match one computed in
-            // another run.
-            get { return FullAddress.GetHashCode().ToString(); }
+            // street, number, suffix, city or country changes. An FNV hash of its characters, as
+            // string.GetHashCode can differ between processes and the id must match a stored one.
+            get
+            {
+                unchecked
+                {
+                    var hashInteger = (int)2166136261;
+                    foreach (var character in FullAddress)
+                        hashInteger = (hashInteger * 16777619) ^ character;
+                    return hashInteger.ToString();
+                }
+            }
             set 
             {
                 if (string.Equals(Id, value, StringComparison.Ordinal))

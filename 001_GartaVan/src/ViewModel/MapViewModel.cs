@@ -343,7 +343,9 @@ namespace GartaVan.ViewModel
             {
                 case nameof(OrderStateService.OrderState):
                     RaiseStateProperties();
-                    ShowCollectedAddress();
+                    // After the caller's changes (a new order sets the state before clearing the
+                    // addresses), on the UI thread where MapView shows addresses.
+                    Device.BeginInvokeOnMainThread(ShowCollectedAddress);
                     // A sent order is followed from here on: its status and, once handled, its
                     // receipt.
                     if (OrderStateService.OrderState == OrderState.OrderIsSent)
@@ -357,6 +359,9 @@ namespace GartaVan.ViewModel
                     break;
                 case nameof(OrderStateService.ExistingOrderShown):
                     RaiseStateProperties();
+                    // Only this order's pins: an address without a position clears the map first.
+                    SetAddress?.Invoke(new Address(), false);
+                    SetAddress?.Invoke(OrderStateService.PickupAddress, false);
                     FollowOrder();
                     break;
                 case nameof(OrderStateService.TemplateAdded):
@@ -422,8 +427,8 @@ namespace GartaVan.ViewModel
         }
 
         /// <summary>
-        /// The status loop runs on the UI thread, like the status messages of OrderService's loop;
-        /// each shows what its own poll got, so two close statuses may show in either order.
+        /// The status loop runs on the UI thread, like the status messages, so the map takes the
+        /// statuses in the order they come.
         /// </summary>
         private void FollowOrder()
         {

@@ -153,8 +153,8 @@ namespace GartaVan.ViewModel
 
                 var balanceType = GetBalanceTypeString(info.BalanceType);
                 // ProductsLeft is stored in thousandths, e.g. 125500 gives 125.5 money or 125
-                // trips. The division rounds only if ProductsLeft is an integer type.
-                var balanceTypeAmount = info.ProductsLeft / 1000;
+                // (whole) trips.
+                var balanceTypeAmount = info.BalanceType == BalanceType.Money ? info.ProductsLeft / 1000m : info.ProductsLeft / 1000;
                 // With "#.##" and "#" a zero amount prints as an empty string, not "0".
                 var balanceTypeAmountStr = info.BalanceType == BalanceType.Money ? balanceTypeAmount.ToString("#.##") : balanceTypeAmount.ToString("#");
 
