@@ -576,9 +576,7 @@ namespace TaxiServer
         {
             var order = record.Order;
             Advance(state, record);
-            var status = record.Cancelled ? TaxiOrderStatus.OrderIsCancelled
-                : record.Step < 0 ? TaxiOrderStatus.OrderIsReceivedAsPreBooked
-                : Steps[record.Step];
+            var status = record.Cancelled ? TaxiOrderStatus.OrderIsCancelled : Current(record) ?? TaxiOrderStatus.OrderIsReceivedAsPreBooked;
 
             var pickup = order.PickupAddress;
             var info = new TaxiOrderStatusInfoDto
