@@ -597,6 +597,11 @@ namespace GartaVan
                     GartaVan.DTO.ClientValidationDTO validationData = new GartaVan.DTO.ClientValidationDTO();
                     validationData.ClientVersion = GartaVan.Constants.ClientVersion;
                     GartaVan.DTO.ClientValidationResultDTO clientValidation = userService.ValidateClient(validationData);
+                    if (clientValidation == null)
+                    {
+                        GartaVan.App.GotoSystemNotOnlinePage();
+                        return;
+                    }
                     if (clientValidation.ForceUpdate)
                     {
                         GartaVan.App.GotoForceUpdatePage();
@@ -620,7 +625,7 @@ namespace GartaVan
         }
         
         /// <summary>
-        /// Routes a notification to its page. Targets not listed open the empty map.
+        /// Routes a notification to its page. Targets not listed, and an unknown id, open the empty map.
         /// </summary>
         public static void LoadFromNotification(string notificationId)
         {
@@ -631,7 +636,7 @@ namespace GartaVan
             GartaVan.Model.Notification notification = notificationService.Get(notificationId);
             // The order, order status and payment targets all go through GoToOrder, using the
             // notification parameter as the order id.
-            switch (notification.NotificationTarget)
+            switch (notification?.NotificationTarget)
             {
                 case (GartaVan.Model.NotificationTarget.Receipt):
                     ShowOrderHistory();

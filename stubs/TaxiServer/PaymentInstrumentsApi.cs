@@ -171,8 +171,8 @@ namespace TaxiServer
                 }
             });
 
-            // C5: (DELETE verb, as the app sends it) the instrument's validation result.
-            app.MapDelete(User + "/apppaymentinstruments/{paymentInstrumentId}/validate", (HttpContext context, string paymentInstrumentId) =>
+            // C5: the instrument's validation result.
+            app.MapGet(User + "/apppaymentinstruments/{paymentInstrumentId}/validate", (HttpContext context, string paymentInstrumentId) =>
             {
                 lock (state.Sync)
                 {

@@ -26,6 +26,23 @@ namespace GartaVan.Tests
         }
 
         [Fact]
+        public async Task StartWaitsForAServerThatComesUpLate()
+        {
+            // The server is down when the app starts and up a second later: the start-up checks
+            // try again and reach it.
+            await using var phone = await Phone.StartAsync(server: false);
+            var server = Task.Delay(1000).ContinueWith(_ => TaxiServer.TaxiServerHost.StartAsync(System.Environment.GetEnvironmentVariable("GARTAVAN_API_PATH"))).Unwrap();
+            try
+            {
+                Assert.Contains("=== Welcome", phone.Session.Start());
+            }
+            finally
+            {
+                await (await server).DisposeAsync();
+            }
+        }
+
+        [Fact]
         public async Task RegisteringByTouchReachesTheMap()
         {
             await using var phone = await Phone.StartAsync();

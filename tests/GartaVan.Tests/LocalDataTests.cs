@@ -43,6 +43,13 @@ namespace GartaVan.Tests
                 var template = App.Context.Resolve<IOrderTemplateLocalStore>().GetAllAsRealms().Single();
                 AssertSame(address, template.DestinationAddress.ToAddress());
                 Assert.Equal(("template", CarType.Combi, "77", true), (template.Notes, (CarType)template.CarTypeOption.CarType, template.PaymentInstrument.Id, template.PrePaid));
+
+                // A receipt that comes again replaces the stored one, its driver too.
+                var orders = App.Context.Resolve<IOrderService>();
+                orders.Insert(new OrderReceipt { Id = order.Id, Driver = "Driver A", DriverId = "7" });
+                orders.InsertOrReplace(new OrderReceipt { Id = order.Id, Driver = "Driver B", DriverId = "8" });
+                var receipt = App.Context.Resolve<IOrderLocalStore>().GetOrderReceipt(order.Id);
+                Assert.Equal(("Driver B", "8"), (receipt.Driver, receipt.DriverId));
             });
         }
 

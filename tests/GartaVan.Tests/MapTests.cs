@@ -49,6 +49,14 @@ namespace GartaVan.Tests
         }
 
         [Fact]
+        public void StreetWithoutASuffixKeepsItsNameAndNumber()
+        {
+            var street = GartaVan.Model.Address.Parse("", "Mannerheimintie", "00100 Helsinki", "Finland");
+            var numbered = GartaVan.Model.Address.Parse("", "Mannerheimintie 11", "00100 Helsinki", "Finland");
+            Assert.Equal(("Mannerheimintie", "", "Mannerheimintie", "11", ""), (street.StreetName, street.StreetNumberSuffix, numbered.StreetName, numbered.StreetNumber, numbered.StreetNumberSuffix));
+        }
+
+        [Fact]
         public async Task MapTapSetsAndPinsTheAddressThere()
         {
             await using var phone = await Phone.StartAsync();

@@ -81,6 +81,10 @@ namespace GartaVan.Tests
             var notificationId = AndroidDevice.Notifications.Last().Notification.ContentIntent.Intents.Last().GetStringExtra("notificationId");
             Assert.Contains("=== PaymentSettings", phone.Restart(notificationId));
             Assert.Empty(phone.Session.Crashes);
+
+            // A notification no longer stored (deleted from the list) opens the map.
+            Assert.Contains("=== MapView", phone.Restart("deleted-notification"));
+            Assert.Empty(phone.Session.Crashes);
         }
 
         /// <summary>

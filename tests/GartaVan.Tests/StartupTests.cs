@@ -1,6 +1,7 @@
 // Issue 7: the start-up routing of App.OnStart, the terms of service, the forced update, the Terms
 // page and the rules of registration, driven by touch against the server stand-in. The server's
 // start-up flags are its settings (stubs/TaxiServer/appsettings.json), changed while it runs.
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Android.App;
@@ -118,7 +119,19 @@ namespace GartaVan.Tests
         {
             await using var phone = await Phone.StartAsync();
             phone.Session.Start();
-            Assert.Contains("=== Terms", phone.Touch("tap", "Terms of service\" (tap)"));
+            // A phone in Swedish opens the Swedish terms.
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("sv-SE");
+            try
+            {
+                var screen = phone.Touch("tap", "Terms of service\" (tap)");
+                Assert.Contains("=== Terms", screen);
+                Assert.Contains("/eula/se", screen);
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = null;
+            }
+
             Assert.Contains("=== Welcome", phone.Touch("tap", "Button \"Close\""));
             Assert.Empty(phone.Session.Crashes);
         }

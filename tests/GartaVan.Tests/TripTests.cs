@@ -128,7 +128,20 @@ namespace GartaVan.Tests
             Assert.Contains("=== MapView", screen);
             Assert.Contains("Button \"Cancel order\" (long-press)", screen);
             var orderId = LastOrderId(phone);
-            WaitFor(phone, "Button \"The order is handled\"");
+            var console = Console.Out;
+            var printed = new StringWriter();
+            Console.SetOut(printed);
+            try
+            {
+                WaitFor(phone, "Button \"The order is handled\"");
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+
+            // The taxi at the pickup vibrates the phone twice for half a second.
+            Assert.Equal(2, Regex.Matches(printed.ToString(), @"\[vibrate\] 500 ms").Count);
             var car = phone.Server.State.Orders[orderId].CarNumber;
             var expected = new[] { "The order is received", "Searching for a car", $"The order is accepted, Car {car}, Arrival time ", $"The taxi is at the pickup address, Car {car}", "The order is handled" };
             lock (states)

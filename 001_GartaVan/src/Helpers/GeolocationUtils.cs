@@ -26,10 +26,10 @@ namespace GartaVan.Helpers
                 if (Device.OS == TargetPlatform.iOS)
                 {
                     var permissionStatuses =
-                        await CrossPermissions.Current.RequestPermissionsAsync(Permission.Location);
+                        await CrossPermissions.Current.RequestPermissionsAsync(permission);
 
-                    if (permissionStatuses.ContainsKey(Permission.Location))
-                        permissionStatus = permissionStatuses[Permission.Location];
+                    if (permissionStatuses.ContainsKey(permission))
+                        permissionStatus = permissionStatuses[permission];
 
                     if (permissionStatus == PermissionStatus.Denied)
                     {

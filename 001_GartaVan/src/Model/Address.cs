@@ -17,7 +17,7 @@ namespace GartaVan.Model
 
         // Street name (any number of words), whitespace, deliminated number (=> street number or suffix like c/o, A etc.)
         // Examples: Street, Street 11, Mam Street 78c
-        private const string addressRegex = @"^\s*(?<StreetName>[a-z-A-ZåäöÅÄÖ\s]*[a-z-A-ZåäöÅÄÖ])\s*(?<StreetNumber>\d*)\s*(?<Suffix>[0-9a-z-A-ZåäöÅÄÖ\s]*\w\d*)\s*\w*";
+        private const string addressRegex = @"^\s*(?<StreetName>[a-z-A-ZåäöÅÄÖ\s]*[a-z-A-ZåäöÅÄÖ])\s*(?<StreetNumber>\d*)\s*(?<Suffix>[0-9a-z-A-ZåäöÅÄÖ\s]*\w\d*)?\s*\w*";
 
         // alternative 1: Zip, cityname
         private const string postacityRegex = @"^(\s*)(?<PostalCode>\d{5})?(\d*\s*|$)(?<City>[a-z-A-ZåäöÅÄÖ]+)([,]*\s*\w*)";
@@ -594,7 +594,8 @@ namespace GartaVan.Model
         }
 
         /// <summary>
-        /// Folds each non-empty field in with the FNV constants. Unchecked lets the multiply wrap
+        /// Folds each non-empty field of FullAddress in with the FNV constants; the postal code,
+        /// which Equals does not compare, is left out. Unchecked lets the multiply wrap
         /// instead of throwing, even in a checked build. Null and empty fields are both skipped, so
         /// they hash alike.
         /// </summary>
@@ -611,8 +612,6 @@ namespace GartaVan.Model
                     hashInteger = (hashInteger * 16777619) ^ City.GetHashCode();
                 if (!string.IsNullOrEmpty(StreetNumberSuffix))
                     hashInteger = (hashInteger * 16777619) ^ StreetNumberSuffix.GetHashCode();
-                if (!string.IsNullOrEmpty(PostalCode))
-                    hashInteger = (hashInteger * 16777619) ^ PostalCode.GetHashCode();
                 if (!string.IsNullOrEmpty(Country))
                     hashInteger = (hashInteger * 16777619) ^ Country.GetHashCode();
                 if (!string.IsNullOrEmpty(CommonPlaceName))

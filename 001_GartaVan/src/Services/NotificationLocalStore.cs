@@ -64,8 +64,8 @@ namespace GartaVan.Services
         public Notification Get(string id)
         {
             var notification = Realm.Find<NotificationRealm>(id);
-            // Find returns null for an unknown id.
-            return notification.ToNotification();
+            // Find returns null for an unknown id, and so does Get.
+            return notification?.ToNotification();
         }
 
         public IEnumerable<Notification> GetAll()

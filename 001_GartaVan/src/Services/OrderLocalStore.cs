@@ -126,9 +126,7 @@ namespace GartaVan.Services
                     realmOrder.TaxiCompany = order.TaxiCompany;
                     realmOrder.ServiceNumber = order.ServiceNumber;
                     realmOrder.Car = order.Car;
-                    // DriverId takes the driver value already stored, before Driver is
-                    // overwritten, so it holds the previous driver.
-                    realmOrder.DriverId = realmOrder.Driver;
+                    realmOrder.DriverId = order.DriverId;
                     realmOrder.Driver = order.Driver;
                     realmOrder.ReceiptNo = order.ReceiptNo;
                     realmOrder.UriToReceipt = order.UriToReceipt;

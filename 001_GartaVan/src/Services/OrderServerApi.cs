@@ -60,11 +60,10 @@ namespace GartaVan.Services
                             {
                                 string resultJson = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                                 // The error body is expected to be JSON shaped like ErrorModel. An
-                                // empty body deserializes to null, which callers see the same as
-                                // success.
+                                // empty body deserializes to null, so an Unknown error stands in.
                                 var errorDescription = JsonConvert.DeserializeObject<ErrorModel>(resultJson);
 
-                                return errorDescription;
+                                return errorDescription ?? new ErrorModel { ErrorType = ErrorType.Unknown };
                             }
                         }
                     }
@@ -108,7 +107,7 @@ namespace GartaVan.Services
                                 string resultJson = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                                 var errorDescription = JsonConvert.DeserializeObject<ErrorModel>(resultJson);
 
-                                return errorDescription;
+                                return errorDescription ?? new ErrorModel { ErrorType = ErrorType.Unknown };
                             }
                         }
                     }
@@ -122,8 +121,8 @@ namespace GartaVan.Services
 						{"Message", ex.GetBaseException().Message },
 						{"StackTrace", ex.GetBaseException().StackTrace }
 					});
-				// An exception also yields null here, the same value as a passed validation.
-				return null;
+				// An exception fails the validation, as it fails CreateOrderAsync.
+				return new ErrorModel { ErrorType = ErrorType.Unknown, Description = "Exception" };
 			}
 		}
 

@@ -394,6 +394,10 @@ namespace GartaVan.Services
                 case OrderStatus.Confirmed:
                 case OrderStatus.Received:
                     var status = await orderServerApi.GetServerOrderStatusAsync(userId, order.Id);
+                    if (status == null)
+                    {
+                        return null;
+                    }
                     order.TaxiOrderStatusInfo = status.ToTaxiOrderStatusInfo();
                     order.Status = status.Status;
                     // The fresh server status is written to the local store even when null is
@@ -570,9 +574,9 @@ namespace GartaVan.Services
                     if (oldInfo?.OrderStatus != TaxiOrderStatus.AtCustomer)
                     {
                         var vibrator = CrossVibrate.Current;
-                        vibrator.Vibration(TimeSpan.FromTicks(500));
+                        vibrator.Vibration(TimeSpan.FromMilliseconds(500));
                         await Task.Delay(500);
-                        vibrator.Vibration(TimeSpan.FromTicks(500));
+                        vibrator.Vibration(TimeSpan.FromMilliseconds(500));
                     }
                 }
 

@@ -978,6 +978,8 @@ namespace GartaVan.Services
             catch(Exception ex)
             {
                 Analytics.TrackEvent("OrderStateService.CreateOrder", new System.Collections.Generic.Dictionary<string, string> { { "StackTrace", ex.StackTrace }, { "Message", ex.Message } });
+                // A failed send must not keep every later submit out.
+                IsBusy = false;
             }
         }
 
@@ -1510,12 +1512,13 @@ namespace GartaVan.Services
         public async Task GetServerTaxiStatusInfoAndReceipt(string orderId)
         {
             int retrytime = 10;
-            // Each call replaces the token source. Cancel affects only the newest loop, and an
-            // older loop keeps the source it checks through the property, which is the new one.
-            CancellationTokenSource = new System.Threading.CancellationTokenSource();
+            // Each call replaces the token source. Cancel reaches the newest loop through the
+            // property; each loop checks its own source, so an older cancelled loop ends.
+            var tokenSource = new System.Threading.CancellationTokenSource();
+            CancellationTokenSource = tokenSource;
 
             // The loop runs until cancelled. States not listed below only wait and check again.
-            while (!CancellationTokenSource.Token.IsCancellationRequested)
+            while (!tokenSource.Token.IsCancellationRequested)
             {
                 switch (OrderState)
                 {

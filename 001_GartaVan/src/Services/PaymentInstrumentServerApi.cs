@@ -240,8 +240,9 @@ namespace GartaVan.Services
                 }
                 else
                 {
+                    // An empty body parses to null, which would read as success.
                     var error = JsonConvert.DeserializeObject<ErrorModel>(await response.Content.ReadAsStringAsync());
-                    return error;
+                    return error ?? new ErrorModel();
                 }
 
 
@@ -270,7 +271,7 @@ namespace GartaVan.Services
             try
             {
                 using var client = new HttpClient(new HmacDelegatingHandler(this.authStore));
-                using var response = await retryPolicy.ExecuteAsync(() => client.DeleteAsync($"{apiPath}api/v1/users/{userId}/apppaymentinstruments/{paymentInstrumentId}/validate"));
+                using var response = await retryPolicy.ExecuteAsync(() => client.GetAsync($"{apiPath}api/v1/users/{userId}/apppaymentinstruments/{paymentInstrumentId}/validate"));
 
                 if (response.IsSuccessStatusCode)
                 {
@@ -375,21 +376,21 @@ namespace GartaVan.Services
         }
 
         /// <summary>
-        /// Both a success and a caught exception return null here. Only a non-success status yields
-        /// an ErrorModel.
+        /// Null means success. A non-success status, even with an empty body, and a caught
+        /// exception yield an ErrorModel.
         /// </summary>
         public async Task<ErrorModel> CreateCardPaymentAsync(string userId, CreatePaymentModel payment)
         {
-            var retryPolicy = Policy.Handle<HttpRequestException>()
-                     .Or<WebException>()
+            // Only a failed connect is retried: the request never reached the server, so it can't
+            // be charged twice.
+            var retryPolicy = Policy.Handle<HttpRequestException>(e => e.InnerException is System.Net.Sockets.SocketException)
+                     .Or<WebException>(e => e.Status == WebExceptionStatus.ConnectFailure)
                      .WaitAndRetryAsync(5, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)));
 
             try
             {
                 using var client = new HttpClient(new HmacDelegatingHandler(this.authStore));
                 using var content = new StringContent(JsonConvert.SerializeObject(payment), Encoding.UTF8, "application/json");
-                // Because transport failures are retried, a request that reached the server before
-                // the connection failed can be sent again.
                 using var response = await retryPolicy.ExecuteAsync(() => client.PostAsync($"{apiPath}api/v1/users/{userId}/makepayment", content));
 
                 if (response.IsSuccessStatusCode)
@@ -399,7 +400,7 @@ namespace GartaVan.Services
                 else
                 {
                     var error = JsonConvert.DeserializeObject<ErrorModel>(await response.Content.ReadAsStringAsync());
-                    return error;
+                    return error ?? new ErrorModel();
                 }
             }
             catch (Exception e)
@@ -409,7 +410,7 @@ namespace GartaVan.Services
                 {"Message", e.GetBaseException().Message },
                 {"StackTrace", e.GetBaseException().StackTrace },
             });
-                return null;
+                return new ErrorModel() { ErrorType = ErrorType.Exception };
             }
         }
     }

@@ -115,8 +115,9 @@ namespace GartaVan.Services
                 return null;
             }
             // Reached when the response is null as well as on error, and on a successful but empty
-            // card list, in which case the returned ErrorModel may be null.
-            return resp.ErrorModel;
+            // card list, in which case the returned ErrorModel may be null. A null response, from a
+            // failed call, gives an Exception error.
+            return resp == null ? new ErrorModel { ErrorType = ErrorType.Exception } : resp.ErrorModel;
         }
 
         public async Task<IEnumerable<PaymentInstrumentValidationResultWithErrorDTO>> GetTaxiCardStatusesAsync() {
@@ -137,7 +138,7 @@ namespace GartaVan.Services
                 }));
                 return null;
             }
-            return resp.ErrorModel;
+            return resp == null ? new ErrorModel { ErrorType = ErrorType.Exception } : resp.ErrorModel;
         }
 
         /// <summary>
@@ -160,7 +161,7 @@ namespace GartaVan.Services
                 }
                 return null;
             }
-            return resp.ErrorModel;
+            return resp == null ? new ErrorModel { ErrorType = ErrorType.Exception } : resp.ErrorModel;
 
         }
 

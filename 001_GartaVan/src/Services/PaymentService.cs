@@ -47,7 +47,7 @@ namespace GartaVan.Services
                 }));
                 return null;
             }
-            return result.ErrorModel;
+            return result == null ? new ErrorModel { ErrorType = ErrorType.Exception } : result.ErrorModel;
         }
 
     }

@@ -186,15 +186,17 @@ namespace GartaVan.Services
         /// </summary>
         public void DeleteUser()
         {
-            if (RealmInstance != null && !RealmInstance.IsClosed)
+            // One instance for the wipe, so the one disposed is the one that was opened.
+            var realm = RealmInstance;
+            if (realm != null && !realm.IsClosed)
             {
-                using (var trans = RealmInstance.BeginWrite())
+                using (var trans = realm.BeginWrite())
                 {
-                    RealmInstance.RemoveAll();
+                    realm.RemoveAll();
                     trans.Commit();
                 }
 
-                RealmInstance.Dispose();
+                realm.Dispose();
             }
 
             try

@@ -47,10 +47,11 @@ namespace GartaVan.Services
             try
             {
                 // Disposing the response returned by Execute ends this block. The same
-                // StringContent instance is posted again on every retry.
+                // StringContent instance is posted again on every retry. GetResult throws the
+                // HttpRequestException itself, not wrapped, so the policy sees it.
                 using (HttpClient client = new HttpClient())
                 using (StringContent content = new StringContent(JsonConvert.SerializeObject(clientValidation), Encoding.UTF8, "application/json"))
-                using (HttpResponseMessage httpResponse = retryPolicy.Execute(() => client.PostAsync(apiPath + "api/v1/client/validate", content).Result))
+                using (HttpResponseMessage httpResponse = retryPolicy.Execute(() => client.PostAsync(apiPath + "api/v1/client/validate", content).GetAwaiter().GetResult()))
                 {
                     if (httpResponse.IsSuccessStatusCode)
                     {
@@ -86,7 +87,7 @@ namespace GartaVan.Services
             try
             {
                 using (HttpClient client = new HttpClient())
-                using (HttpResponseMessage httpResponse = retryPolicy.Execute(() => client.GetAsync(statusPath + "system/status/" + language).Result))
+                using (HttpResponseMessage httpResponse = retryPolicy.Execute(() => client.GetAsync(statusPath + "system/status/" + language).GetAwaiter().GetResult()))
                 {
                     if (httpResponse.IsSuccessStatusCode)
                     {

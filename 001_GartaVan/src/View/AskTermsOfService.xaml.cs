@@ -26,9 +26,9 @@ namespace GartaVan.View
             var ci = DependencyService.Get<Interfaces.ILocalize>().GetCurrentCultureInfo();
             string language;
 
-            // check if device language has to change the URL address to get right language to terms of use
-            if (ci.TwoLetterISOLanguageName.Equals("fi") || ci.TwoLetterISOLanguageName.Equals("se"))
-                language = ci.TwoLetterISOLanguageName;
+            // check if device language has to change the URL address to get right language to terms of use (Swedish, "sv", has the path "se")
+            if (ci.TwoLetterISOLanguageName.Equals("fi") || ci.TwoLetterISOLanguageName.Equals("sv"))
+                language = ci.TwoLetterISOLanguageName == "sv" ? "se" : ci.TwoLetterISOLanguageName;
             else
                 language = "en";
 

@@ -360,8 +360,8 @@ namespace GartaVan.View
 
         protected override bool OnBackButtonPressed()
         {
-            // Returning true consumes the back press, so back navigation is blocked while either
-            // address is being collected and allowed in every other state.
+            // Returning true consumes the back press: back leaves the map while an address is being
+            // collected, and is blocked while an order is being sent or followed.
             return !(viewModel.OrderStateService.OrderState == OrderState.CollectingPickupAddress ||
                      viewModel.OrderStateService.OrderState == OrderState.CollectingDestinationAddress);
         }

@@ -36,13 +36,13 @@ namespace GartaVan.View
 
             var cultureInfo = DependencyService.Get<ILocalize>().GetCurrentCultureInfo();
             var Lpath = "EN";
-            // Only "fi" and "se" get their own path. Every other language becomes "en", so the
-            // initial "EN" is always replaced.
-            if (!cultureInfo.TwoLetterISOLanguageName.Equals("fi") && !cultureInfo.TwoLetterISOLanguageName.Equals("se"))
+            // Only Finnish ("fi") and Swedish ("sv", path "se") get their own path. Every other
+            // language becomes "en", so the initial "EN" is always replaced.
+            if (!cultureInfo.TwoLetterISOLanguageName.Equals("fi") && !cultureInfo.TwoLetterISOLanguageName.Equals("sv"))
             {
                 Lpath = "en";
             }
-            else  Lpath = cultureInfo.TwoLetterISOLanguageName;
+            else  Lpath = cultureInfo.TwoLetterISOLanguageName == "sv" ? "se" : cultureInfo.TwoLetterISOLanguageName;
             // Subscribed before Source is set, so the first load also passes this check.
             Browser.Navigating += Browser_Navigating; 
             Browser.Source = new UrlWebViewSource()

@@ -90,10 +90,12 @@ namespace GartaVan.ViewModel
 			}
 		}
 
-		CallTaxiCompanyReason reason;
+		// Null until the first reason is set, so that the first one, even the default
+		// NotSupportedArea, sets the texts.
+		CallTaxiCompanyReason? reason;
 		public CallTaxiCompanyReason Reason
 		{
-			get => reason;
+			get => reason.GetValueOrDefault();
 			set
 			{
 				if (reason == value) return;

@@ -46,10 +46,10 @@ namespace GartaVan.ViewModel
 				// shown.
 				if (App.Connectivity.IsConnected)
 				{
-					var geoposition = App.GeoLocator.GetLastKnownLocationAsync();
+					var geoposition = await App.GeoLocator.GetLastKnownLocationAsync();
 					
-					if (geoposition.Result != null)
-						lastPosition = geoposition.Result;
+					if (geoposition != null)
+						lastPosition = geoposition;
 					
 					bool success = await this.userService.UpdateFeedbackAsync(
 						App.User.Id, new FeedbackDTO { Comments = Feedback, Latitude = lastPosition.Latitude, Longitude = lastPosition.Longitude });

@@ -57,9 +57,11 @@ namespace GartaVan.ViewModel
         public void Delete(NotificationExtended notificationExtended)
         {
             // Removes the stored notification first, then the row; the ObservableCollection raises
-            // its own change event, but HasNotifications is not re-raised here.
+            // its own change event, and HasNotifications and HasNoNotifications are raised here.
             notificationService.Delete(notificationExtended.Notification.Id);
             Notifications.Remove(notificationExtended);
+            OnPropertyChanged("HasNotifications");
+            OnPropertyChanged("HasNoNotifications");
         }
 
         public void RefreshNotifications()

@@ -351,6 +351,11 @@ namespace GartaVan.ViewModel
 
             RateCommand = new Command<string>(async (ratevalue) =>
             {
+                // A tap while another action is busy is ignored, so that action keeps its guard.
+                if (IsBusy)
+                {
+                    return;
+                }
                 // The parameter must be a numeric string; anything else throws from int.Parse.
                 var rvalue = int.Parse(ratevalue);
                 // Tapping the first star again when the rating is 1 clears the rating to 0.
@@ -362,8 +367,6 @@ namespace GartaVan.ViewModel
                 {
                     Rating = rvalue;
                 }
-                // HandleRating returns early while IsBusy is set, and the IsBusy reset after it
-                // clears any busy state left by another action.
                 await HandleRating();
                 IsBusy = false;
             });
@@ -457,16 +460,18 @@ namespace GartaVan.ViewModel
             IsBusy = false;
         }
 
-        public void ChangePaymentInstrumentForOrder(PaymentInstrument pi)
+        public async void ChangePaymentInstrumentForOrder(PaymentInstrument pi)
         {
             // A null instrument, as when selection is cancelled, leaves the order unchanged.
             if (pi != null)
             {
-                Order.Order.SelectedPaymentInstrument = pi;
-                // The update task is not awaited; the local card is shown as changed whatever its
-                // result.
-                var t = orderService.UpdateOrderPaymentInstrument(Order.Order.Id, pi);
-                OnPropertyChanged("PaymentInstrument");
+                // The card is shown as changed only once the server has taken the change.
+                var error = await orderService.UpdateOrderPaymentInstrument(Order.Order.Id, pi);
+                if (error == null)
+                {
+                    Order.Order.SelectedPaymentInstrument = pi;
+                    OnPropertyChanged("PaymentInstrument");
+                }
             }
         }
 

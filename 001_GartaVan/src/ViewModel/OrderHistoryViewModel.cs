@@ -72,6 +72,9 @@ namespace GartaVan.ViewModel
         {
             orderService.DeleteOrder(orderExtended.Order);
             OrderHistoryCollection.Remove(orderExtended);
+            // The collection's own event does not raise these, so the empty list shows its text.
+            OnPropertyChanged(nameof(HasOrders));
+            OnPropertyChanged(nameof(HasNoOrders));
             orderService.RemoveFromRunningOrders(orderExtended.Order.Id);
         }
 
@@ -99,7 +102,7 @@ namespace GartaVan.ViewModel
         }
 
 
-        public void ShowOrderBookedConfirmation(Order order,
+        public async Task ShowOrderBookedConfirmation(Order order,
                                                bool hasbackbutton = true,
                                                bool showNewOrderButton = false,
                                                bool showCancelOrderButton = true,
@@ -114,8 +117,8 @@ namespace GartaVan.ViewModel
             orderBookedConfirmation.ViewModel.IsVisibleStartFollowingOrderCommand = showFollowOrderButton;
             orderBookedConfirmation.ViewModel.Order = order;
 
-            // The push is not awaited, so IsBusy is cleared before the page is shown.
-            Navigation.PushAsync(orderBookedConfirmation);
+            // IsBusy is cleared only once the page is shown.
+            await Navigation.PushAsync(orderBookedConfirmation);
             IsBusy = false;
         }
 
@@ -129,7 +132,7 @@ namespace GartaVan.ViewModel
             if (selectedOrder.Status == OrderStatus.ReceivedAsPreBooked)
             {
 
-                ShowOrderBookedConfirmation(selectedOrder, true, false, true, true);
+                await ShowOrderBookedConfirmation(selectedOrder, true, false, true, true);
             }
             else if (!selectedOrder.IsOngoing)
             {

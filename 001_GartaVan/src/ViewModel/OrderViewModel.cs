@@ -246,11 +246,11 @@ namespace GartaVan.ViewModel
                 }
                 else
                 {
-                    // Revalidation runs only when the last validation is at most 10 minutes old
-                    // and a validated order exists. A validation at 12:00 is rechecked up to
-                    // 12:10. A failed check shows a warning, but CreateOrder runs after it either
-                    // way.
-                    if (orderStateService.LastOrderValidation.AddMinutes(10) >= DateTimeOffset.Now && orderStateService.ValidatedOrder != null)
+                    // Revalidation runs only when the last validation is more than 10 minutes old
+                    // and a validated order exists. A validation at 12:00 is rechecked from
+                    // 12:10 on. A failed check shows a warning, but CreateOrder runs after it
+                    // either way.
+                    if (orderStateService.LastOrderValidation.AddMinutes(10) < DateTimeOffset.Now && orderStateService.ValidatedOrder != null)
                     {
                         if (await orderStateService.ValidateOrderAsync() == false)
                         {
@@ -377,7 +377,10 @@ namespace GartaVan.ViewModel
                 // from before that write. It is cleared before the refresh, so one set flag gives
                 // one refresh.
                 bool updateServiceProviders = OrderStateService.UpdateServiceProviders;
-                orderStateService.ValidatedOrder.NrOfPassengers = orderStateService.NrOfPassengers;
+                if (orderStateService.ValidatedOrder != null)
+                {
+                    orderStateService.ValidatedOrder.NrOfPassengers = orderStateService.NrOfPassengers;
+                }
                 if (updateServiceProviders)
                 {
                     orderStateService.UpdateServiceProviders = false;

@@ -445,6 +445,7 @@ namespace GartaVan.ViewModel
             ErrorModel error = await paymentInstrumentService.Delete(pie.Paymentinstrument);
             if (error != null)
             {
+                await App.Notificator.Notify(ToastNotificationType.Error, GartaVan.Services.L10n.Localize("PaymentCard"), GartaVan.Services.L10n.Localize("SomethingWrong"), TimeSpan.FromSeconds(3));
                 IsBusy = false;
                 return;
             }

@@ -26,11 +26,10 @@ namespace GartaVan.ViewModel
 
         private readonly IUserService userService;
         /// <summary>
-        /// Needs a leading + and a 1–3 digit country code, then 8–14 digits. It has no end anchor,
-        /// so extra characters after a valid prefix still match. Example: "+358401234567" matches,
-        /// "0401234567" does not.
+        /// Needs a leading + and a 1–3 digit country code, then 8–14 digits, and nothing after
+        /// them. Example: "+358401234567" matches, "0401234567" and "+358401234567x" do not.
         /// </summary>
-        private const string phoneRegex = @"^(\+\d{1,3}[- ]?)\d{8,14}";
+        private const string phoneRegex = @"^(\+\d{1,3}[- ]?)\d{8,14}$";
         private const string emailRegex = @"^(?(\"")(\"".+?(?<!\\)\""@)|(([0-9a-z]((\.(?!\.))|[-!#\$%&'\*\+/=\?\^`\{\}\|~\w])*)(?<=[0-9a-z])@))(?(\[)(\[(\d{1,3}\.){3}\d{1,3}\])|(([0-9a-z][-\w]*[0-9a-z]*\.)+[a-z0-9][\-a-z0-9]{0,22}[a-z0-9]))$";
         /// <summary>
         /// Exactly six ASCII digits, with nothing before or after.
@@ -602,14 +601,16 @@ namespace GartaVan.ViewModel
                 return;
             }
 
+            // Stored in lower case to match the form the e-mail validation checked. Done before
+            // IsBusy is set, as the e-mail setter's validity check writes IsBusy.
+            Email = Email.ToLower();
+
             IsBusy = true;
 
             // The client-side id is UTC ticks plus the phone number, for example
             // "637000000000000000_+358401234567". The server may replace it with its own id from
             // the result.
             RegisterationId = DateTime.UtcNow.Ticks + "_" + PhoneNumber;
-            // Stored in lower case to match the form the e-mail validation checked.
-            Email = Email.ToLower();
 
             var dto = new UserRegisterationRequestDTO
             {

@@ -179,8 +179,9 @@ namespace GartaVan.ViewModel
                     L10n.Localize("SPNoCarsAvailableTitle"), L10n.Localize("SPNoCarsAvailableDesc"), TimeSpan.FromSeconds(10));
                 }
 
-                // The property setter ignores null, so this only changes state if selectedProvider
-                // is already null.
+                // The property setter ignores null, so the field and the button are cleared here.
+                selectedProvider = null;
+                ContinueButtonIsEnabled = false;
                 SelectedProvider = null;
                 orderStateService.SelectedServiceProvider = null;
             }

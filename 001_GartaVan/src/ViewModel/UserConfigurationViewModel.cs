@@ -208,7 +208,8 @@ namespace GartaVan.ViewModel
                     return false;
 
                 var regEx = new Regex(emailRegex);
-                return regEx.IsMatch(Email);
+                // Lower-cased before matching because the pattern accepts only lower-case letters.
+                return regEx.IsMatch(Email.ToLower());
             }
         }
 

@@ -76,6 +76,7 @@ namespace Android.OS
     public enum BuildVersionCodes
     {
         Froyo = 8,
+        O = 26,
         Tiramisu = 33,
     }
 

@@ -34,6 +34,26 @@ namespace Android.App
         OneShot = 1073741824,
     }
 
+    public enum NotificationImportance
+    {
+        Low = 2,
+        Default = 3,
+        High = 4,
+    }
+
+    /// <summary>
+    /// A channel that notifications are posted on (Android 8 and newer).
+    /// </summary>
+    public class NotificationChannel : Java.Lang.Object
+    {
+        public NotificationChannel(string id, string name, NotificationImportance importance)
+        {
+            this.Id = id;
+        }
+
+        public string Id { get; }
+    }
+
     /// <summary>
     /// A system notification.
     /// </summary>
@@ -59,6 +79,8 @@ namespace Android.App
         public int SmallIcon { get; private set; }
 
         public Android.Net.Uri Sound { get; private set; }
+
+        public string ChannelId { get; private set; }
 
         /// <summary>
         /// Builds a notification.
@@ -105,6 +127,12 @@ namespace Android.App
                 return this;
             }
 
+            public Builder SetChannelId(string channelId)
+            {
+                this.notification.ChannelId = channelId;
+                return this;
+            }
+
             public Notification Build()
             {
                 return (Notification)this.notification.MemberwiseClone();
@@ -117,8 +145,21 @@ namespace Android.App
     /// </summary>
     public class NotificationManager : Java.Lang.Object
     {
+        private static readonly HashSet<string> Channels = new HashSet<string>();
+
         internal NotificationManager()
         {
+        }
+
+        /// <summary>
+        /// Creates the app's channel; creating an existing one again changes nothing.
+        /// </summary>
+        public void CreateNotificationChannel(NotificationChannel channel)
+        {
+            lock (Channels)
+            {
+                Channels.Add(channel.Id);
+            }
         }
 
         /// <summary>
@@ -135,6 +176,16 @@ namespace Android.App
             {
                 // Android refuses a notification without an icon.
                 throw new ArgumentException("Invalid notification (no valid small icon): " + notification.ContentTitle);
+            }
+
+            lock (Channels)
+            {
+                if ((int)Android.OS.Build.VERSION.SdkInt >= (int)Android.OS.BuildVersionCodes.O && !Channels.Contains(notification.ChannelId ?? ""))
+                {
+                    // Android 8 and newer drop a notification that is not on a created channel.
+                    Console.Error.WriteLine("No Channel found for notification " + notification.ContentTitle + " (channel " + notification.ChannelId + ")");
+                    return;
+                }
             }
 
             AndroidDevice.PostNotification(id, notification);

@@ -170,6 +170,7 @@ namespace GartaVan.Droid
                     var builder = new Android.App.Notification.Builder(this).SetContentIntent(resultPendingIntent).SetContentTitle(title)
                                     .SetContentText(text)
                                     .SetSmallIcon(Resource.Drawable.logoTransparent);
+                    Notifications.Notifier.UseChannel(this, builder);
 
                     var notification = builder.Build();
                     // Assigning replaces all flags with AutoCancel, so tapping removes the

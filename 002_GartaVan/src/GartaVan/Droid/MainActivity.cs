@@ -126,6 +126,8 @@ namespace GartaVan.Droid
         protected override void OnDestroy()
         {
             Log.Info(TAG, "OnDestroy Received");
+            // OnCreate hooks the handler again for the next activity.
+            AppDomain.CurrentDomain.UnhandledException -= CurrentDomainOnUnhandledException;
             base.OnDestroy();
         }
 

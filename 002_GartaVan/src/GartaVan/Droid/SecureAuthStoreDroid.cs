@@ -41,7 +41,8 @@ namespace GartaVan.Droid
         public string GetPassword(string app)
         {
             Account acc = AccountStore.Create(context).FindAccountsForService(app).FirstOrDefault();
-            return acc.Properties["Key"];
+            // No stored account gives no password.
+            return acc?.Properties["Key"];
         }
 
         public bool LoginExists(string app)
@@ -59,7 +60,8 @@ namespace GartaVan.Droid
         public string GetUserName(string app)
         {
             Account acc = AccountStore.Create(context).FindAccountsForService(app).FirstOrDefault();
-            return acc.Username;
+            // No stored login, as before registration, gives no user name.
+            return acc?.Username;
         }
 
         public void DeleteLogin(string app)

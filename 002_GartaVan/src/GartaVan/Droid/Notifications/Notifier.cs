@@ -21,6 +21,21 @@ namespace GartaVan.Droid.Notifications
 {
     public class Notifier
     {
+        private const string ChannelId = "notifications";
+
+        /// <summary>
+        /// Puts the notification on the app's channel, which Android 8 (API 26) and newer need to
+        /// show it; creating the channel again changes nothing.
+        /// </summary>
+        public static void UseChannel(Context context, Android.App.Notification.Builder builder)
+        {
+            if ((int)Build.VERSION.SdkInt >= 26)
+            {
+                (context.GetSystemService(Context.NotificationService) as NotificationManager)?.CreateNotificationChannel(new NotificationChannel(ChannelId, App.AppTitle, NotificationImportance.Default));
+                builder.SetChannelId(ChannelId);
+            }
+        }
+
         public static void CreateNotification(string title, string text, NotificationType type, NotificationTarget target, string param, Context context)
         {
             try
@@ -76,6 +91,7 @@ namespace GartaVan.Droid.Notifications
                         .SetContentText(text)
                         .SetSound(RingtoneManager.GetDefaultUri(RingtoneType.Notification))
                         .SetSmallIcon(Resource.Drawable.logo);
+                    UseChannel(context, builder);
 
                     Android.App.Notification notification = builder.Build();
                     notification.Flags = NotificationFlags.AutoCancel;
