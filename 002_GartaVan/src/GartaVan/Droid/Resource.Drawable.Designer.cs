@@ -2,8 +2,8 @@
 
 namespace GartaVan.Droid {
 	
-	// Drawable and layout ids of 002's Resources folder, as aapt numbers them with the ids in
-	// the other pieces kept (bool 0x7f04xxxx, xml 0x7f11xxxx). Only the ids the code uses.
+	// Drawable and layout ids of the app's Resources folder, as aapt numbers them with the ids in
+	// the other Resource files kept (bool 0x7f04xxxx, xml 0x7f11xxxx). Only the ids the code uses.
 	public partial class Resource {
 		
 		public partial class Drawable {
