@@ -248,8 +248,7 @@ namespace GartaVan.Services
         {
             try
             {
-                var result = favoriteAddressLocalStore.Insert(address);
-                return result;
+                return favoriteAddressLocalStore.Insert(address);
             }
             catch (Exception ex)
             {

@@ -40,9 +40,7 @@ namespace GartaVan.Services
                 return;
             }
             
-            var encryptionKey = Convert.FromBase64String(secureAuthStore.GetPassword(App.AppName));
-            
-            config.EncryptionKey = encryptionKey;
+            config.EncryptionKey = Convert.FromBase64String(secureAuthStore.GetPassword(App.AppName));
         }
 
         public IEnumerable<AddressRealm> GetAllAsRealms()
@@ -111,13 +109,13 @@ namespace GartaVan.Services
 
         public void Delete(string id)
         {
-            var notification = Realm.All<AddressRealm>().FirstOrDefault(a => a.Id == id);
+            var address = Realm.All<AddressRealm>().FirstOrDefault(a => a.Id == id);
 
-            if (notification != null)
+            if (address != null)
             {
                 using (var trans = Realm.BeginWrite())
                 {
-                    Realm.Remove(notification);
+                    Realm.Remove(address);
                     trans.Commit();
 
                     Realm.Refresh();

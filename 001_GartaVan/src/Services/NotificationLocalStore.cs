@@ -33,9 +33,7 @@ namespace GartaVan.Services
 
             // The key must be set before the first Realm access or the encrypted file cannot be
             // opened.
-            var encryptionKey = Convert.FromBase64String(secureAuthStore.GetPassword(App.AppName));
-
-            config.EncryptionKey = encryptionKey;
+            config.EncryptionKey = Convert.FromBase64String(secureAuthStore.GetPassword(App.AppName));
         }
 
         public void Insert(Notification notification)

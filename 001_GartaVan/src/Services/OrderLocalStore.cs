@@ -76,14 +76,12 @@ namespace GartaVan.Services
 
         public OrderReceipt GetOrderReceipt(string id)
         {
-            var res = GetOrderReceiptRealm(id);
-            return res?.ToOrderReceipt();
+            return GetOrderReceiptRealm(id)?.ToOrderReceipt();
         }
 
         public OrderReceiptRealm GetOrderReceiptRealm(string id)
         {
-            var res = Realm.Find<OrderReceiptRealm>(id);
-            return res;
+            return Realm.Find<OrderReceiptRealm>(id);
         }
 
 
@@ -96,7 +94,7 @@ namespace GartaVan.Services
             {
                 using (var trans = Realm.BeginWrite())
                 {
-                    var realmOrder = order.ToRealm(Realm);
+                    order.ToRealm(Realm);
                     trans.Commit();
                 }
             }
@@ -266,20 +264,20 @@ namespace GartaVan.Services
                 
                 foreach (var tmpOrderReal in latestOrders)
                 {
-                    var pickupAddressRealm = tmpOrderReal.PickupAddress?.ToAddress();
+                    var pickupAddress = tmpOrderReal.PickupAddress?.ToAddress();
                     
                     // An address without a street name is skipped. An address whose ShortAddress
                     // is already in the list is skipped too, so the first and newest occurrence
                     // wins. Pickup is checked before destination within each order.
-                    if(!string.IsNullOrWhiteSpace(pickupAddressRealm?.StreetName))
-                        if (res.All(addr => addr.ShortAddress != pickupAddressRealm.ShortAddress))
-                        res.Add(pickupAddressRealm);
+                    if(!string.IsNullOrWhiteSpace(pickupAddress?.StreetName))
+                        if (res.All(addr => addr.ShortAddress != pickupAddress.ShortAddress))
+                        res.Add(pickupAddress);
 
-                    var destinationAddressRealm = tmpOrderReal.DestinationAddress?.ToAddress();
+                    var destinationAddress = tmpOrderReal.DestinationAddress?.ToAddress();
 
-                    if(!string.IsNullOrWhiteSpace(destinationAddressRealm?.StreetName))
-                        if (res.All(addr => addr.ShortAddress != destinationAddressRealm.ShortAddress))
-                        res.Add(destinationAddressRealm);
+                    if(!string.IsNullOrWhiteSpace(destinationAddress?.StreetName))
+                        if (res.All(addr => addr.ShortAddress != destinationAddress.ShortAddress))
+                        res.Add(destinationAddress);
 
                 }
             }
@@ -301,14 +299,12 @@ namespace GartaVan.Services
 
         public Order GetOrder(string id)
         {
-            var res = GetOrderRealm(id);
-            return res?.ToOrder();
+            return GetOrderRealm(id)?.ToOrder();
         }
 
         public OrderRealm GetOrderRealm(string id)
         {
-            var res = Realm.Find<OrderRealm>(id);
-            return res;
+            return Realm.Find<OrderRealm>(id);
         }
 
        
@@ -322,7 +318,7 @@ namespace GartaVan.Services
             {
                 using (var trans = Realm.BeginWrite())
                 {
-                    var realmOrder = order.ToRealm(Realm);
+                    order.ToRealm(Realm);
                     trans.Commit();
 
                 }

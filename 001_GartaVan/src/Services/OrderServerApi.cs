@@ -37,7 +37,7 @@ namespace GartaVan.Services
             // TaskCanceledException); an HTTP error status is returned normally and never retried.
             // Four retries wait 2, 4, 8 and 16 seconds, so with a 60-second timeout per attempt
             // the worst case is 5 × 60 + 30 = 330 seconds before the catch block runs.
-            var timeoutPolicy = Policy.Handle<HttpRequestException>().Or<TaskCanceledException>().Or<System.Net.WebException>().WaitAndRetryAsync(4,
+            var retryPolicy = Policy.Handle<HttpRequestException>().Or<TaskCanceledException>().Or<System.Net.WebException>().WaitAndRetryAsync(4,
                    retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)));
             try
 			{
@@ -50,7 +50,7 @@ namespace GartaVan.Services
                     {
                         // Retries go through the delegate, which reissues the POST with the same
                         // content instance built above.
-                        using (var response = await timeoutPolicy.ExecuteAsync(() => client.PostAsync(apiPath + "api/v1/users/" + order.UserId + "/orders", content)).ConfigureAwait(false))
+                        using (var response = await retryPolicy.ExecuteAsync(() => client.PostAsync(apiPath + "api/v1/users/" + order.UserId + "/orders", content)).ConfigureAwait(false))
                         {
                             // A null result means the order was accepted; callers tell success
                             // from failure by null, not by a flag.
@@ -89,7 +89,7 @@ namespace GartaVan.Services
 		/// </summary>
 		public async Task<ErrorModel> ValidateOrderAsync(OrderDTO order)
 		{
-            var timeoutPolicy = Policy.Handle<HttpRequestException>().Or<TaskCanceledException>().Or<System.Net.WebException>().WaitAndRetryAsync(4,
+            var retryPolicy = Policy.Handle<HttpRequestException>().Or<TaskCanceledException>().Or<System.Net.WebException>().WaitAndRetryAsync(4,
                 retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)));
             try
 			{
@@ -98,7 +98,7 @@ namespace GartaVan.Services
                     client.Timeout = TimeSpan.FromSeconds(60);
                     using (var content = new StringContent(JsonConvert.SerializeObject(order), Encoding.UTF8, "application/json"))
                     {
-                        using (var response = await timeoutPolicy.ExecuteAsync(() => client.PostAsync(apiPath + "api/v1/users/" + order.UserId + "/orders/validation", content)).ConfigureAwait(false))
+                        using (var response = await retryPolicy.ExecuteAsync(() => client.PostAsync(apiPath + "api/v1/users/" + order.UserId + "/orders/validation", content)).ConfigureAwait(false))
                         {
                             if (response.IsSuccessStatusCode)
                                 return null;
@@ -133,7 +133,7 @@ namespace GartaVan.Services
 		/// </summary>
 		public async Task<OrderValidationResultDTO> ValidateAddress(string userId, Address address)
 		{
-            var timeoutPolicy = Policy.Handle<HttpRequestException>().Or<TaskCanceledException>().Or<System.Net.WebException>().WaitAndRetryAsync(4,
+            var retryPolicy = Policy.Handle<HttpRequestException>().Or<TaskCanceledException>().Or<System.Net.WebException>().WaitAndRetryAsync(4,
                 retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)));
             try
 			{
@@ -142,14 +142,13 @@ namespace GartaVan.Services
                     client.Timeout = TimeSpan.FromSeconds(60);
                     using (var content = new StringContent(JsonConvert.SerializeObject(address), Encoding.UTF8, "application/json"))
                     {
-                        using (var response = await timeoutPolicy.ExecuteAsync(() => client.PostAsync(apiPath + "api/v1/users/" + userId + "/orders/validation", content)).ConfigureAwait(false))
+                        using (var response = await retryPolicy.ExecuteAsync(() => client.PostAsync(apiPath + "api/v1/users/" + userId + "/orders/validation", content)).ConfigureAwait(false))
                         {
 
                             if (response.IsSuccessStatusCode)
                             {
                                 string resultJson = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-                                var result = JsonConvert.DeserializeObject<OrderValidationResultDTO>(resultJson);
-                                return result;
+                                return JsonConvert.DeserializeObject<OrderValidationResultDTO>(resultJson);
                             }
 
                             return null;
@@ -176,7 +175,7 @@ namespace GartaVan.Services
 		/// </summary>
 		public async Task<bool> CancelOrderAsync(string userId, string orderId)
 		{
-            var timeoutPolicy = Policy.Handle<HttpRequestException>().Or<TaskCanceledException>().Or<System.Net.WebException>().WaitAndRetryAsync(4,
+            var retryPolicy = Policy.Handle<HttpRequestException>().Or<TaskCanceledException>().Or<System.Net.WebException>().WaitAndRetryAsync(4,
                 retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)));
             try
 			{
@@ -184,7 +183,7 @@ namespace GartaVan.Services
                 {
                     client.Timeout = TimeSpan.FromSeconds(60);
                     // This is the same DELETE URL that DeleteServerOrderReceiptAsync uses.
-                    using (var response = await timeoutPolicy.ExecuteAsync(() => client.DeleteAsync(apiPath + "api/v1/users/" + userId + "/orders/" + orderId)).ConfigureAwait(false))
+                    using (var response = await retryPolicy.ExecuteAsync(() => client.DeleteAsync(apiPath + "api/v1/users/" + userId + "/orders/" + orderId)).ConfigureAwait(false))
                     {
                         if (response.IsSuccessStatusCode)
                             return true;
@@ -211,7 +210,7 @@ namespace GartaVan.Services
 		/// </summary>
 		public async Task<QuoteDTO> GetQuoteAsync(OrderDTO order)
 		{
-            var timeoutPolicy = Policy.Handle<HttpRequestException>().Or<TaskCanceledException>().Or<System.Net.WebException>().WaitAndRetryAsync(4,
+            var retryPolicy = Policy.Handle<HttpRequestException>().Or<TaskCanceledException>().Or<System.Net.WebException>().WaitAndRetryAsync(4,
                    retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)));
             try
 			{
@@ -220,13 +219,12 @@ namespace GartaVan.Services
                     client.Timeout = TimeSpan.FromSeconds(60);
                     using (var content = new StringContent(JsonConvert.SerializeObject(order), Encoding.UTF8, "application/json"))
                     {
-                        using (var response = await timeoutPolicy.ExecuteAsync(() => client.PostAsync(apiPath + "api/v1/users/" + order.UserId + "/orders/quote", content)).ConfigureAwait(false))
+                        using (var response = await retryPolicy.ExecuteAsync(() => client.PostAsync(apiPath + "api/v1/users/" + order.UserId + "/orders/quote", content)).ConfigureAwait(false))
                         {
                             if (response.IsSuccessStatusCode)
                             {
                                 string resultJson = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-                                var result = JsonConvert.DeserializeObject<QuoteDTO>(resultJson);
-                                return result;
+                                return JsonConvert.DeserializeObject<QuoteDTO>(resultJson);
                             }
 
                             return null;
@@ -253,14 +251,14 @@ namespace GartaVan.Services
 		/// </summary>
 		public async Task<bool> DeleteServerOrderReceiptAsync(string userId, string orderId)
 		{
-            var timeoutPolicy = Policy.Handle<HttpRequestException>().Or<TaskCanceledException>().Or<System.Net.WebException>().WaitAndRetryAsync(4,
+            var retryPolicy = Policy.Handle<HttpRequestException>().Or<TaskCanceledException>().Or<System.Net.WebException>().WaitAndRetryAsync(4,
                    retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)));
             try
 			{
                 using (var client = new HttpClient(new HmacDelegatingHandler(authStore)))
                 {
                     client.Timeout = TimeSpan.FromSeconds(15);
-                    using (var response = await timeoutPolicy.ExecuteAsync(() => client.DeleteAsync(apiPath + "api/v1/users/" + userId + "/orders/" + orderId)).ConfigureAwait(false))
+                    using (var response = await retryPolicy.ExecuteAsync(() => client.DeleteAsync(apiPath + "api/v1/users/" + userId + "/orders/" + orderId)).ConfigureAwait(false))
                     {
                         if (response.IsSuccessStatusCode)
                             return true;
@@ -284,7 +282,7 @@ namespace GartaVan.Services
 
 		public async Task<OrderReceipt> GetServerOrderReceiptAsync(string userId, string orderId)
 		{
-            var timeoutPolicy = Policy.Handle<HttpRequestException>().Or<TaskCanceledException>().Or<System.Net.WebException>().WaitAndRetryAsync(4,
+            var retryPolicy = Policy.Handle<HttpRequestException>().Or<TaskCanceledException>().Or<System.Net.WebException>().WaitAndRetryAsync(4,
                    retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)));
             try
 			{
@@ -293,13 +291,12 @@ namespace GartaVan.Services
                     // Receipts use a 30-second timeout, so the worst case across 4 retries is 5 ×
                     // 30 + 30 = 180 seconds.
                     client.Timeout = TimeSpan.FromSeconds(30);
-                    using (var response = await timeoutPolicy.ExecuteAsync(() => client.GetAsync(apiPath + "api/v1/users/" + userId + "/orders/" + orderId + "/receipt")).ConfigureAwait(false))
+                    using (var response = await retryPolicy.ExecuteAsync(() => client.GetAsync(apiPath + "api/v1/users/" + userId + "/orders/" + orderId + "/receipt")).ConfigureAwait(false))
                     {
                         if (response.IsSuccessStatusCode)
                         {
                             string resultJson = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-                            var result = JsonConvert.DeserializeObject<OrderReceipt>(resultJson);
-                            return result;
+                            return JsonConvert.DeserializeObject<OrderReceipt>(resultJson);
                         }
 
                         return null;
@@ -325,7 +322,7 @@ namespace GartaVan.Services
         /// </summary>
         public async Task<OrderReceipt> GetServerOrderReceiptSinceAsync(string userId, DateTime modifiedsinceutc)
         {
-            var timeoutPolicy = Policy.Handle<HttpRequestException>().Or<TaskCanceledException>().Or<System.Net.WebException>().WaitAndRetryAsync(4,
+            var retryPolicy = Policy.Handle<HttpRequestException>().Or<TaskCanceledException>().Or<System.Net.WebException>().WaitAndRetryAsync(4,
                    retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)));
             try
             {
@@ -334,15 +331,14 @@ namespace GartaVan.Services
                     client.Timeout = TimeSpan.FromSeconds(30);
                     // The {1:u} format writes "yyyy-MM-dd HH:mm:ssZ", so the path segment holds a
                     // space and colons that HttpClient has to escape when it builds the URI.
-                    using (var response = await timeoutPolicy.ExecuteAsync(() => 
+                    using (var response = await retryPolicy.ExecuteAsync(() => 
                             client.GetAsync(apiPath + String.Format("api/v1/users/{0}/orders/{1:u}", userId, modifiedsinceutc.ToUniversalTime()))).ConfigureAwait(false))
                     {
                         if (response.IsSuccessStatusCode)
                         {
                             string resultJson = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                             // Reads a single OrderReceipt from this endpoint, not a list.
-                            var result = JsonConvert.DeserializeObject<OrderReceipt>(resultJson);
-                            return result;
+                            return JsonConvert.DeserializeObject<OrderReceipt>(resultJson);
                         }
 
                         return null;
@@ -368,7 +364,7 @@ namespace GartaVan.Services
         /// </summary>
         public async Task<TaxiOrderStatusInfoDTO> GetServerOrderStatusAsync(string userId, string orderId)
 		{
-            var timeoutPolicy = Policy.Handle<HttpRequestException>().Or<TaskCanceledException>().Or<System.Net.WebException>().WaitAndRetryAsync(3,
+            var retryPolicy = Policy.Handle<HttpRequestException>().Or<TaskCanceledException>().Or<System.Net.WebException>().WaitAndRetryAsync(3,
                 retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)));
 			try
 			{
@@ -377,13 +373,12 @@ namespace GartaVan.Services
                     // The 10-second timeout keeps a stalled status poll from blocking the next
                     // poll for long.
                     client.Timeout = TimeSpan.FromSeconds(10);
-                    using (var response = await timeoutPolicy.ExecuteAsync(() => client.GetAsync(apiPath + "api/v1/users/" + userId + "/orders/" + orderId + "/status")).ConfigureAwait(false))
+                    using (var response = await retryPolicy.ExecuteAsync(() => client.GetAsync(apiPath + "api/v1/users/" + userId + "/orders/" + orderId + "/status")).ConfigureAwait(false))
                     {
                         if (response.IsSuccessStatusCode)
                         {
                             string resultJson = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-                            var result = JsonConvert.DeserializeObject<TaxiOrderStatusInfoDTO>(resultJson);
-                            return result;
+                            return JsonConvert.DeserializeObject<TaxiOrderStatusInfoDTO>(resultJson);
                         }
 
                         return null;
@@ -411,7 +406,7 @@ namespace GartaVan.Services
 		/// </summary>
 		public async Task<OrderStatusQueryResultDTO> GetServerStatuses(string userId, OrderStatusRequestDTO request)
 		{
-            var timeoutPolicy = Policy.Handle<HttpRequestException>().Or<TaskCanceledException>().Or<System.Net.WebException>().WaitAndRetryAsync(3,
+            var retryPolicy = Policy.Handle<HttpRequestException>().Or<TaskCanceledException>().Or<System.Net.WebException>().WaitAndRetryAsync(3,
                     retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)));
             try
 			{
@@ -421,13 +416,12 @@ namespace GartaVan.Services
                     using (var content = new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json"))
                     {
 
-                        using (var response = await timeoutPolicy.ExecuteAsync(() => client.PostAsync(apiPath + "api/v1/users/" + userId + "/orders/status", content)).ConfigureAwait(false))
+                        using (var response = await retryPolicy.ExecuteAsync(() => client.PostAsync(apiPath + "api/v1/users/" + userId + "/orders/status", content)).ConfigureAwait(false))
                         {
                             if (response.IsSuccessStatusCode)
                             {
                                 string resultJson = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-                                var result = JsonConvert.DeserializeObject<OrderStatusQueryResultDTO>(resultJson);
-                                return result;
+                                return JsonConvert.DeserializeObject<OrderStatusQueryResultDTO>(resultJson);
                             }
 
                             return null;
@@ -454,7 +448,7 @@ namespace GartaVan.Services
 		/// </summary>
 		public async Task<bool> UpdateOrderFeedbackAsync(string userId, string orderId, FeedbackDTO feedback)
 		{
-            var timeoutPolicy = Policy.Handle<HttpRequestException>().Or<TaskCanceledException>().Or<System.Net.WebException>().WaitAndRetryAsync(4,
+            var retryPolicy = Policy.Handle<HttpRequestException>().Or<TaskCanceledException>().Or<System.Net.WebException>().WaitAndRetryAsync(4,
                     retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)));
             try
 			{
@@ -463,7 +457,7 @@ namespace GartaVan.Services
                     client.Timeout = TimeSpan.FromSeconds(30);
                     using (var content = new StringContent(JsonConvert.SerializeObject(feedback), Encoding.UTF8, "application/json"))
                     {
-                        using (var response = await timeoutPolicy.ExecuteAsync(() => client.PostAsync(apiPath + "api/v1/users/" + userId + "/orders/" + orderId + "/feedback", content)).ConfigureAwait(false))
+                        using (var response = await retryPolicy.ExecuteAsync(() => client.PostAsync(apiPath + "api/v1/users/" + userId + "/orders/" + orderId + "/feedback", content)).ConfigureAwait(false))
                         {
                             if (response.IsSuccessStatusCode)
                                 return true;
@@ -491,7 +485,7 @@ namespace GartaVan.Services
         /// </summary>
         public async Task<bool> UpdateOrderPaymentInstrument(string userId, string orderId, PaymentInstrument pi)
         {
-            var timeoutPolicy = Policy.Handle<HttpRequestException>().Or<TaskCanceledException>().Or<System.Net.WebException>().WaitAndRetryAsync(4,
+            var retryPolicy = Policy.Handle<HttpRequestException>().Or<TaskCanceledException>().Or<System.Net.WebException>().WaitAndRetryAsync(4,
                     retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)));
             try
             {
@@ -502,7 +496,7 @@ namespace GartaVan.Services
                     // property name is the JSON key the server receives.
                     using (var content = new StringContent(JsonConvert.SerializeObject(new { PaymentInstrumentID = pi.Id }), Encoding.UTF8, "application/json"))
                     {
-                        using (var response = await timeoutPolicy.ExecuteAsync(() => client.PostAsync(apiPath + "api/v1/users/" + userId + "/orders/" + orderId + "/changepaymentinstrument", content)).ConfigureAwait(false))
+                        using (var response = await retryPolicy.ExecuteAsync(() => client.PostAsync(apiPath + "api/v1/users/" + userId + "/orders/" + orderId + "/changepaymentinstrument", content)).ConfigureAwait(false))
                         {
                             if (response.IsSuccessStatusCode)
                                 return true;
@@ -530,7 +524,7 @@ namespace GartaVan.Services
         /// </summary>
         public async Task<bool> PostMessageToDriver(string userId, string orderId, string message)
         {
-            var timeoutPolicy = Policy.Handle<HttpRequestException>().Or<TaskCanceledException>().Or<System.Net.WebException>().WaitAndRetryAsync(4,
+            var retryPolicy = Policy.Handle<HttpRequestException>().Or<TaskCanceledException>().Or<System.Net.WebException>().WaitAndRetryAsync(4,
                     retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)));
             try
             {
@@ -541,7 +535,7 @@ namespace GartaVan.Services
                     {
                         // A retry after a timeout reposts the message, so the server may receive
                         // it more than once.
-                        using (var response = await timeoutPolicy.ExecuteAsync(() => client.PostAsync(apiPath + "api/v1/users/" + userId + "/orders/" + orderId + "/messagetodriver", content)).ConfigureAwait(false))
+                        using (var response = await retryPolicy.ExecuteAsync(() => client.PostAsync(apiPath + "api/v1/users/" + userId + "/orders/" + orderId + "/messagetodriver", content)).ConfigureAwait(false))
                         {
                             if (response.IsSuccessStatusCode)
                                 return true;

@@ -169,32 +169,27 @@ namespace GartaVan.Services
 
         public async Task<ErrorModel> CreateOrderAsync(OrderDTO order)
         {
-            var response = await orderServerApi.CreateOrderAsync(order);
-            return response;
+            return await orderServerApi.CreateOrderAsync(order);
         }
 
         public async Task<bool> CancelOrderAsync(string userid, string orderId)
         {
-            var success = await orderServerApi.CancelOrderAsync(userid, orderId);
-            return success;
+            return await orderServerApi.CancelOrderAsync(userid, orderId);
         }
 
         public async Task<bool> DeleteServerOrderReceiptAsync(string userId, string orderId)
         {
-            var response = await orderServerApi.DeleteServerOrderReceiptAsync(userId, orderId);
-            return response;
+            return await orderServerApi.DeleteServerOrderReceiptAsync(userId, orderId);
         }
 
         public async Task<OrderReceipt> GetServerOrderReceiptAsync(string userId, string orderId)
         {
-            var order = await orderServerApi.GetServerOrderReceiptAsync(userId, orderId);
-            return order;
+            return await orderServerApi.GetServerOrderReceiptAsync(userId, orderId);
         }
 
         public async Task<OrderReceipt> GetServerOrderReceiptSinceAsync(string userId, DateTime modifiedsinceutc)
         {
-            var order = await orderServerApi.GetServerOrderReceiptSinceAsync(userId, modifiedsinceutc);
-            return order;
+            return await orderServerApi.GetServerOrderReceiptSinceAsync(userId, modifiedsinceutc);
         }
 
         public void InsertOrderTemplate(OrderTemplate template)
@@ -265,8 +260,7 @@ namespace GartaVan.Services
 
         public async Task<TaxiOrderStatusInfoDTO> GetServerOrderStatusAsync(string userId, string orderId)
         {
-            var status = await orderServerApi.GetServerOrderStatusAsync(userId, orderId);
-            return status;
+            return await orderServerApi.GetServerOrderStatusAsync(userId, orderId);
         }
 
         public void UpdateTaxiOrderStatusInfoStatus(string orderid, TaxiOrderStatus status)
@@ -281,8 +275,7 @@ namespace GartaVan.Services
 
         public async Task<ErrorModel> ValidateOrderAsync(OrderDTO order)
         {
-            var response = await orderServerApi.ValidateOrderAsync(order);
-            return response;
+            return await orderServerApi.ValidateOrderAsync(order);
         }
 
 
@@ -457,8 +450,7 @@ namespace GartaVan.Services
                 // keeps the count check used to stop the timer consistent with additions.
                 if (!runningOrders.ContainsKey(orderId))
                 {
-                    var r = runningOrders.TryAdd(orderId, status);
-                    if (!r)
+                    if (!runningOrders.TryAdd(orderId, status))
                     {
                         Microsoft.AppCenter.Analytics.Analytics.TrackEvent("Didn't add running order to dictionary or running orders.");
                     }
@@ -613,7 +605,7 @@ namespace GartaVan.Services
             {
                 if (runningOrders.ContainsKey(orderId))
                 {
-                    var r = runningOrders.TryRemove(orderId, out _);
+                    runningOrders.TryRemove(orderId, out _);
                     if (runningOrders.Count == 0 && timer.IsTimerEnabled)
                     {
                         timer.StopTimer();
@@ -623,7 +615,7 @@ namespace GartaVan.Services
 
             if (nullStatuses.ContainsKey(orderId))
             {
-                var null_removal = nullStatuses.TryRemove(orderId, out _);
+                nullStatuses.TryRemove(orderId, out _);
             }
         }
     }

@@ -560,8 +560,7 @@ namespace GartaVan.Services
 
                 // The order view model is resolved from the container each time so its cost type
                 // display follows the new instrument.
-                OrderViewModel t = App.Context.Resolve<OrderViewModel>();
-                t.RefreshEstimateCostType();
+                App.Context.Resolve<OrderViewModel>().RefreshEstimateCostType();
             }
         }
 
@@ -716,11 +715,11 @@ namespace GartaVan.Services
 
         public void RemoveStaticPaymentInstruments()
         {
-            PaymentInstrument payInTaxi = paymentInstrumentService.Get("1");
+            PaymentInstrument prePay = paymentInstrumentService.Get("1");
             PaymentInstrument payFixedPrice = paymentInstrumentService.Get("2");
             // Removal relies on the equality of the instruments returned by the service with those
             // in the collection.
-            PaymentInstrumentCollection.Remove(payInTaxi);
+            PaymentInstrumentCollection.Remove(prePay);
             PaymentInstrumentCollection.Remove(payFixedPrice);
         }
 
@@ -954,14 +953,14 @@ namespace GartaVan.Services
                             break;
                     }
 
-                    bool result = await App.Notificator.Notify(toastStyle, title, errorMessage, TimeSpan.FromSeconds(5));
+                    await App.Notificator.Notify(toastStyle, title, errorMessage, TimeSpan.FromSeconds(5));
                     OrderState = OrderState.CollectingPickupAddress;
                     // On a server error the local copy of the order is removed and the user is
                     // taken back to address entry.
                     orderService.DeleteOrder(o);
 
-                    OrderPage tt = App.Context.Resolve<OrderPage>();
-                    await Navigation.PushAsync(tt);
+                    OrderPage orderPage = App.Context.Resolve<OrderPage>();
+                    await Navigation.PushAsync(orderPage);
                 }
                 else
                 {
@@ -1077,7 +1076,7 @@ namespace GartaVan.Services
 
             // SelectedServiceProvider is read directly above, so the null checks on the last two
             // fields never help. The caller runs this only when a provider is selected.
-            OrderDTO service = new OrderDTO
+            OrderDTO quoteRequest = new OrderDTO
             {
                 Id = CustomerTripId,
                 Agreement = App.AppAgreement,
@@ -1096,8 +1095,7 @@ namespace GartaVan.Services
                 ServiceProviderProperty = SelectedServiceProvider != null ? SelectedServiceProvider.ServiceProviderProperty : null
             };
 
-            QuoteDTO response = await orderService.GetQuoteAsync(service);
-            return response;
+            return await orderService.GetQuoteAsync(quoteRequest);
         }
 
         private string BuildOrderId(string userId, DateTime ordertime)
@@ -1175,8 +1173,7 @@ namespace GartaVan.Services
                     // payment list before the default instrument is chosen below.
                     SelectedServiceProvider = null;
 
-                    ServiceProviderViewModel spm = App.Context.Resolve<ServiceProviderViewModel>();
-                    spm.ServiceProviders.Clear();
+                    App.Context.Resolve<ServiceProviderViewModel>().ServiceProviders.Clear();
 
                     OnPropertyChanged(nameof(NewOrder));
 
@@ -1213,14 +1210,14 @@ namespace GartaVan.Services
         /// </summary>
         public async void GotoOrderBookedConfirmationPage(bool hasbackbutton = true, bool shownewOrderButton = true, bool showCancelOrderButton = true, bool showFollowOrderButton = true)
         {
-                OrderBookedConfirmation order = App.Context.Resolve<OrderBookedConfirmation>();
-                NavigationPage.SetHasNavigationBar(order, true);
-                NavigationPage.SetHasBackButton(order, hasbackbutton);
-                order.ViewModel.IsVisibleNewOrderCommand = shownewOrderButton;
-                order.ViewModel.IsVisibleCancelOrderCommand = showCancelOrderButton;
-                order.ViewModel.IsVisibleStartFollowingOrderCommand = showFollowOrderButton;
-                order.ViewModel.Order = CurrentOrder;
-                await Navigation.PushAsync(order);
+                OrderBookedConfirmation confirmationPage = App.Context.Resolve<OrderBookedConfirmation>();
+                NavigationPage.SetHasNavigationBar(confirmationPage, true);
+                NavigationPage.SetHasBackButton(confirmationPage, hasbackbutton);
+                confirmationPage.ViewModel.IsVisibleNewOrderCommand = shownewOrderButton;
+                confirmationPage.ViewModel.IsVisibleCancelOrderCommand = showCancelOrderButton;
+                confirmationPage.ViewModel.IsVisibleStartFollowingOrderCommand = showFollowOrderButton;
+                confirmationPage.ViewModel.Order = CurrentOrder;
+                await Navigation.PushAsync(confirmationPage);
         }
 
         public async Task GotoOrderPage(OrderState state)
@@ -1324,9 +1321,9 @@ namespace GartaVan.Services
             payInTaxi.SelectionIconSource = PaymentInstrumentExtended.GetInstrumentIcon(AllowedPaymentfunctions.PayInTaxi);
             PaymentInstrumentCollection.Add(payInTaxi);
 
-            OrderViewModel priceMan = App.Context.Resolve<OrderViewModel>();
-            priceMan.OnPropertyChanged("EstimatedCostDescription");
-            priceMan.OnPropertyChanged("EstimatedCostText");
+            OrderViewModel orderViewModel = App.Context.Resolve<OrderViewModel>();
+            orderViewModel.OnPropertyChanged("EstimatedCostDescription");
+            orderViewModel.OnPropertyChanged("EstimatedCostText");
 
             // With no provider, payment falls back to paying in the taxi. ValidatedOrder must
             // already exist at this point or this line throws.
@@ -1373,8 +1370,7 @@ namespace GartaVan.Services
                 }
             }
 
-            PaymentSettingsViewModel paymentSettings = App.Context.Resolve<PaymentSettingsViewModel>();
-            paymentSettings.Refresh();
+            App.Context.Resolve<PaymentSettingsViewModel>().Refresh();
 
             // The lifted comparison is false when no provider is selected, so a quote is requested
             // only for a selected provider with no positive price.

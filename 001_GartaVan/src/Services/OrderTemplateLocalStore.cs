@@ -42,8 +42,7 @@ namespace GartaVan.Services
             var key = secureAuthStore.GetPassword(App.AppName);
             // The stored password holds the key as Base64 text. Input that is not valid Base64
             // throws FormatException out of the constructor.
-            byte[] bytea = System.Convert.FromBase64String(key);
-            config.EncryptionKey = bytea;
+            config.EncryptionKey = System.Convert.FromBase64String(key);
         }
         public IEnumerable<OrderTemplateRealm> GetAllAsRealms()
         {

@@ -49,8 +49,7 @@ namespace GartaVan.Services
                 if (response.IsSuccessStatusCode)
                 {
                     
-                    var result = JsonConvert.DeserializeObject<List<PaymentInstrumentValidationResultWithErrorDTO>>(await response.Content.ReadAsStringAsync());
-                    return result;
+                    return JsonConvert.DeserializeObject<List<PaymentInstrumentValidationResultWithErrorDTO>>(await response.Content.ReadAsStringAsync());
                 }
                 return null;
             }
@@ -92,9 +91,7 @@ namespace GartaVan.Services
 
                 if (response.IsSuccessStatusCode)
                 {
-                    PaymentInstrumentRegistrationWithErrorResultDTO result = JsonConvert.DeserializeObject<PaymentInstrumentRegistrationWithErrorResultDTO>(await response.Content.ReadAsStringAsync());
-
-                    return result;
+                    return JsonConvert.DeserializeObject<PaymentInstrumentRegistrationWithErrorResultDTO>(await response.Content.ReadAsStringAsync());
                 }
                 else
                 {
@@ -145,9 +142,7 @@ namespace GartaVan.Services
 
                 if (response.IsSuccessStatusCode)
                 {
-                    PaymentInstrumentRegistrationWithErrorResultDTO result = JsonConvert.DeserializeObject<PaymentInstrumentRegistrationWithErrorResultDTO>(await response.Content.ReadAsStringAsync());
-
-                    return result;
+                    return JsonConvert.DeserializeObject<PaymentInstrumentRegistrationWithErrorResultDTO>(await response.Content.ReadAsStringAsync());
                 }
                 else
                 {
@@ -193,8 +188,7 @@ namespace GartaVan.Services
 
                 if (response.IsSuccessStatusCode)
                 {
-                    PaymentInstrumentRegistrationWithErrorResultDTO result = JsonConvert.DeserializeObject<PaymentInstrumentRegistrationWithErrorResultDTO>(await response.Content.ReadAsStringAsync());
-                    return result;
+                    return JsonConvert.DeserializeObject<PaymentInstrumentRegistrationWithErrorResultDTO>(await response.Content.ReadAsStringAsync());
                 }
                 else
                 {
@@ -275,8 +269,7 @@ namespace GartaVan.Services
 
                 if (response.IsSuccessStatusCode)
                 {
-                    var result = JsonConvert.DeserializeObject<PaymentInstrumentValidationResultWithErrorDTO>(await response.Content.ReadAsStringAsync());
-                    return result;
+                    return JsonConvert.DeserializeObject<PaymentInstrumentValidationResultWithErrorDTO>(await response.Content.ReadAsStringAsync());
                 }
                 else
                 {
@@ -359,8 +352,7 @@ namespace GartaVan.Services
                 if (response.IsSuccessStatusCode)
                 {
 
-                    var result = JsonConvert.DeserializeObject<IEnumerable<PaymentInstrumentDTO>>(await response.Content.ReadAsStringAsync());
-                    return result;
+                    return JsonConvert.DeserializeObject<IEnumerable<PaymentInstrumentDTO>>(await response.Content.ReadAsStringAsync());
                 }
                 return null;
             }

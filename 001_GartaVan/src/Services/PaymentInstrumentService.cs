@@ -121,8 +121,7 @@ namespace GartaVan.Services
         }
 
         public async Task<IEnumerable<PaymentInstrumentValidationResultWithErrorDTO>> GetTaxiCardStatusesAsync() {
-            var pivr =  await paymentInstrumentServerApi.CheckTaxiCardsAsync(App.User.Id);
-            return pivr;
+            return await paymentInstrumentServerApi.CheckTaxiCardsAsync(App.User.Id);
         }
 
         public async Task<ErrorModel> RegisterTaxiCard(User user, string cardNumber, string validity)
@@ -210,26 +209,24 @@ namespace GartaVan.Services
                 return new List<PaymentInstrument>();
             // Select is lazy: mapping runs each time the result is enumerated, producing new
             // objects on every pass.
-            var result = ccs.Select(pidto =>
+            return ccs.Select(pidto =>
             {
                 var mappedpi = new PaymentInstrument();
                 mapper.Map(pidto, mappedpi);
                 mappedpi.CustomIcon = "payattaxi.png";
                 return mappedpi;
             });
-            return result;
         }
 
         public async Task<IEnumerable<PaymentInstrument>> GetServerPaymentInstruments(string userId)
         {
             var ccs = await paymentInstrumentServerApi.GetServerPaymentInstruments(userId);
-            var result =  ccs.Select(pidto =>
+            return ccs.Select(pidto =>
             {
                 var mappedpi = new PaymentInstrument();
                 mapper.Map(pidto, mappedpi);
                 return mappedpi;
             });
-            return result;
         }
     }
 }

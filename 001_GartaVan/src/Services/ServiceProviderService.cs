@@ -64,8 +64,7 @@ namespace GartaVan.Services
                         }
 
                         var json = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-                        var providers = JsonConvert.DeserializeObject<ServiceProvidersModel>(json);
-                        return providers;
+                        return JsonConvert.DeserializeObject<ServiceProvidersModel>(json);
                     }
                 }
             }

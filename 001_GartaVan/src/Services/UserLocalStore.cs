@@ -62,11 +62,11 @@ namespace GartaVan.Services
                 return null;
 
             // The stored user name doubles as the primary key of the UserRealm record.
-            var user = secureAuthStore.GetUserName(App.AppName);
+            var userId = secureAuthStore.GetUserName(App.AppName);
             UserRealm userRealm;
             try
             {
-                userRealm = RealmInstance.Find<UserRealm>(user);
+                userRealm = RealmInstance.Find<UserRealm>(userId);
             }
             catch (RealmException)
             {
@@ -89,7 +89,7 @@ namespace GartaVan.Services
             if (userRealm == null)
                 return null;
 
-            var user = new User()
+            return new User()
             {
                 Id = userRealm.Id,
                 Name = userRealm.Name,
@@ -106,8 +106,6 @@ namespace GartaVan.Services
                 UpdatedAt = userRealm.UpdatedAt.UtcDateTime,
                 CreatedAt = userRealm.CreatedAt.UtcDateTime,
             };
-
-            return user;
         }
 
         public void InsertUser(User user)

@@ -55,8 +55,7 @@ namespace GartaVan.Services
                 {
                     if (httpResponse.IsSuccessStatusCode)
                     {
-                        var result = JsonConvert.DeserializeObject<ClientValidationResultDTO>(httpResponse.Content.ReadAsStringAsync().Result);
-                        return result;
+                        return JsonConvert.DeserializeObject<ClientValidationResultDTO>(httpResponse.Content.ReadAsStringAsync().Result);
                     }
                     // A non-success status is not retried and gives the same null as an exception,
                     // so callers cannot tell a rejection from a network failure.
@@ -91,8 +90,7 @@ namespace GartaVan.Services
                 {
                     if (httpResponse.IsSuccessStatusCode)
                     {
-                        var result = JsonConvert.DeserializeObject<SystemValidationResultDTO>(httpResponse.Content.ReadAsStringAsync().Result);
-                        return result;
+                        return JsonConvert.DeserializeObject<SystemValidationResultDTO>(httpResponse.Content.ReadAsStringAsync().Result);
                     }
                     // Any non-success status, and any exception below, yields Online = false
                     // rather than null, so callers can always read the result.
@@ -128,8 +126,7 @@ namespace GartaVan.Services
                 {
                     if (response.IsSuccessStatusCode)
                     {
-                        var result = JsonConvert.DeserializeObject<UserRegisterationResultDTO>(await response.Content.ReadAsStringAsync());
-                        return result;
+                        return JsonConvert.DeserializeObject<UserRegisterationResultDTO>(await response.Content.ReadAsStringAsync());
                     }
                     // A server rejection (non-success status) returns null, the same as an
                     // exception.
@@ -160,12 +157,11 @@ namespace GartaVan.Services
             {
                 using (HttpClient client = new HttpClient())
                 using (StringContent content = new StringContent(JsonConvert.SerializeObject(authRequestDto), Encoding.UTF8, "application/json"))
-                using (HttpResponseMessage result = await retryPolicy.ExecuteAsync(() => client.PostAsync(apiPath + "api/v1/users/validatepin", content)))
+                using (HttpResponseMessage response = await retryPolicy.ExecuteAsync(() => client.PostAsync(apiPath + "api/v1/users/validatepin", content)))
                 {
-                    if (result.IsSuccessStatusCode)
+                    if (response.IsSuccessStatusCode)
                     {
-                        var response = JsonConvert.DeserializeObject<PinValidationResultDTO>(await result.Content.ReadAsStringAsync());
-                        return response;
+                        return JsonConvert.DeserializeObject<PinValidationResultDTO>(await response.Content.ReadAsStringAsync());
                     }
                     return null;
                 }

@@ -72,21 +72,18 @@ namespace GartaVan.Services
 
         public ClientValidationResultDTO ValidateClient(ClientValidationDTO clientValidation)
         {
-            var result = userServerApi.ValidateClient(clientValidation);
-            return result;
+            return userServerApi.ValidateClient(clientValidation);
         }
 
         public SystemValidationResultDTO ValidateSystem()
         {
             // Falls back to "en" when no local user exists yet, for example before registration.
-            var result = userServerApi.ValidateSystem(this.GetUser()?.LanguageCode ?? "en");
-            return result;
+            return userServerApi.ValidateSystem(this.GetUser()?.LanguageCode ?? "en");
         }
 
         public async Task<UserRegisterationResultDTO> RegisterUser(UserRegisterationRequestDTO request)
         {
-            var response = await userServerApi.RegisterUser(request);
-            return response;
+            return await userServerApi.RegisterUser(request);
         }
 
         public async Task<bool> ValidatePin(AuthRequestDTO request)
@@ -118,15 +115,13 @@ namespace GartaVan.Services
 
         public async Task<bool> UpdateFeedbackAsync(string userId, FeedbackDTO feedback)
         {
-            bool result = await userServerApi.UpdateFeedbackAsync(userId, feedback);
-            return result;
+            return await userServerApi.UpdateFeedbackAsync(userId, feedback);
         }
 
         public async Task<bool> MarkTermsOfServiceAsync(string userId)
         {
 
-            bool result = await userServerApi.MarkTermsOfServiceAsync(userId);
-            return result;
+            return await userServerApi.MarkTermsOfServiceAsync(userId);
         }
 
         public async Task<bool> UpdateLanguageCode(string userId, string languageCode)
@@ -138,10 +133,7 @@ namespace GartaVan.Services
             user.UserLanguageCode = languageCode;
             this.userLocalStore.Value.UpdateUser(user);
             
-            bool result = await this.userServerApi.UpdateLanguageCode(userId, languageCode);
-            
-
-            return result;
+            return await this.userServerApi.UpdateLanguageCode(userId, languageCode);
         }
 
         public void UpdateDefaultPaymentinstrument(string userId, PaymentInstrument pi)
