@@ -43,7 +43,7 @@ namespace GartaVan.DTO
         public static TaxiOrderStatusInfo ToTaxiOrderStatusInfo(this TaxiOrderStatusInfoDTO statusInfoDTO)
         {
             // Strings are assigned by reference; the new object shares them with the DTO.
-            TaxiOrderStatusInfo taxiOrderStatusInfo = new TaxiOrderStatusInfo
+            return new TaxiOrderStatusInfo
             {
                 AllowShowCarPhoneNr = statusInfoDTO.AllowShowCarPhoneNr,
                 BookingId = statusInfoDTO.BookingId,
@@ -61,8 +61,6 @@ namespace GartaVan.DTO
                 TaxiCompanyName = statusInfoDTO.TaxiCompanyName,
                 imageName = statusInfoDTO.imageName
             };
-
-            return taxiOrderStatusInfo;
         }
     }
 }

@@ -298,11 +298,9 @@ namespace GartaVan.Model
                 // Empty parts are dropped together with their comma. Example: place Airport,
                 // street Main, number 5, no suffix, city Town and country Finland give "Airport,
                 // Main 5, Town, Finland". Without the place the result is "Main 5, Town, Finland".
-                var address = IsNullOrEmptyField(CommonPlaceName, true) +
+                return IsNullOrEmptyField(CommonPlaceName, true) +
                               IsNullOrEmptyField(StreetName + AddSpaceBefore(StreetNumber) + AddSpaceBefore(StreetNumberSuffix), true) +
                               IsNullOrEmptyField((string.IsNullOrEmpty(Country) ? City : City + ", " + Country), false);
-
-                return address;
             }
         }
 
@@ -315,9 +313,7 @@ namespace GartaVan.Model
             {
                 // Street, number and suffix only, with no trailing comma. IsValid matches this
                 // text against the street pattern.
-                var address = IsNullOrEmptyField(StreetName + AddSpaceBefore(StreetNumber) + AddSpaceBefore(StreetNumberSuffix), false);
-
-                return address;
+                return IsNullOrEmptyField(StreetName + AddSpaceBefore(StreetNumber) + AddSpaceBefore(StreetNumberSuffix), false);
             }
         }
 
@@ -330,11 +326,9 @@ namespace GartaVan.Model
             {
                 // Leaves out the country. The city is added after a space rather than through the
                 // separator helper.
-                var address = IsNullOrEmptyField(CommonPlaceName, true) +
+                return IsNullOrEmptyField(CommonPlaceName, true) +
                               IsNullOrEmptyField(StreetName + AddSpaceBefore(StreetNumber) + AddSpaceBefore(StreetNumberSuffix), true) +
                               AddSpaceBefore(City);
-
-                return address;
             }
         }
 
@@ -398,9 +392,7 @@ namespace GartaVan.Model
         /// </summary>
         private string IsNullOrEmptyField(string field, bool addSeparatorIfValueNotEmpty)
         {
-            var valueToReturn = string.IsNullOrEmpty(field) ? "" : field + (addSeparatorIfValueNotEmpty ? ", " : "");
-
-            return valueToReturn;
+            return string.IsNullOrEmpty(field) ? "" : field + (addSeparatorIfValueNotEmpty ? ", " : "");
         }
 
         /// <summary>
@@ -409,9 +401,7 @@ namespace GartaVan.Model
         /// </summary>
         private string AddSpaceBefore(string field)
         {
-            var valueToReturn = string.IsNullOrEmpty(field) ? "" : " " + field;
-
-            return valueToReturn;
+            return string.IsNullOrEmpty(field) ? "" : " " + field;
         }
 
 
@@ -442,12 +432,12 @@ namespace GartaVan.Model
 
             Address address;
 
-            Regex regex1 = new Regex(addressRegex);
+            Regex streetPattern = new Regex(addressRegex);
             // When the street pattern fails, the raw text is kept in AddressString and the street
             // fields stay null.
-            if (regex1.IsMatch(addressstring))
+            if (streetPattern.IsMatch(addressstring))
             {
-                var match = regex1.Match(addressstring);
+                var match = streetPattern.Match(addressstring);
                 address = new Address
                 {
                     StreetName = match.Groups["StreetName"].Value,
@@ -460,7 +450,7 @@ namespace GartaVan.Model
                 address = new Address { AddressString = addressstring };
             }
 
-            Regex regex2 = null;
+            Regex postalCityPattern = null;
             var ctry = country.Trim();
 
             // Only the exact Swedish names select the three-plus-two digit pattern. The Finnish
@@ -470,15 +460,15 @@ namespace GartaVan.Model
             {
                 case "Finland":
                 case "Suomi":
-                    regex2 = new Regex(postacityRegex);
+                    postalCityPattern = new Regex(postacityRegex);
                     break;
                 case "Sweden":
                 case "Sverige":
                 case "Ruotsi":
-                    regex2 = new Regex(postacityRegexSweden);
+                    postalCityPattern = new Regex(postacityRegexSweden);
                     break;
                 default:
-                    regex2 = new Regex(postacityRegex);
+                    postalCityPattern = new Regex(postacityRegex);
                     break;
             }
 
@@ -486,13 +476,13 @@ namespace GartaVan.Model
             // other punctuation before the postal pattern runs. Example: "00100 Helsinki," becomes
             // "00100 Helsinki", giving postal code 00100 and city Helsinki. The Swedish pattern
             // reads "111 22 Stockholm" as 111 22 and Stockholm.
-            var regex3 = new Regex(@"[^0-9a-z-A-ZåäöÅÄÖ -]");
-            citystring = regex3.Replace(citystring, "");
+            var droppedCharacters = new Regex(@"[^0-9a-z-A-ZåäöÅÄÖ -]");
+            citystring = droppedCharacters.Replace(citystring, "");
 
             // If the city text does not match, postal code, city and country stay unset.
-            if (regex2.IsMatch(citystring))
+            if (postalCityPattern.IsMatch(citystring))
             {
-                var match = regex2.Match(citystring);
+                var match = postalCityPattern.Match(citystring);
                 address.PostalCode = match.Groups["PostalCode"].Value;
                 address.City = match.Groups["City"].Value;
                 address.Country = country;

@@ -28,12 +28,10 @@ namespace GartaVan.Realms
             {
                 // Builds "place, street number suffix, city, country"; empty parts are dropped
                 // with their separator. Example: empty place, "Main" "5" "b", "Oslo", "Norway"
-                // gives "Main 5b, Oslo, Norway" without the space before "b"? No: gives "Main 5 b,
-                // Oslo, Norway".
-                string address = IsNullOrEmptyField(CommonPlaceName, true)                                
+                // gives "Main 5 b, Oslo, Norway".
+                return IsNullOrEmptyField(CommonPlaceName, true)                                
                                  + IsNullOrEmptyField(StreetName + AddSpaceBefore(StreetNumber) + AddSpaceBefore(StreetNumberSuffix), true)
                                  + IsNullOrEmptyField(string.IsNullOrEmpty(Country) ? City : City + ", " + Country, false);
-                return address;
             }
         }
         
@@ -43,9 +41,7 @@ namespace GartaVan.Realms
             {
                 // Street line only, with no trailing separator; empty when the street name, number
                 // and suffix are all empty.
-                string address = IsNullOrEmptyField(StreetName + AddSpaceBefore(StreetNumber) + AddSpaceBefore(StreetNumberSuffix), false);
-
-                return address;
+                return IsNullOrEmptyField(StreetName + AddSpaceBefore(StreetNumber) + AddSpaceBefore(StreetNumberSuffix), false);
             }
         }
 
@@ -55,11 +51,9 @@ namespace GartaVan.Realms
             {
                 // City follows the street's ", " with an extra leading space, e.g. "Main 5, " + "
                 // Oslo" gives "Main 5,  Oslo"; with no city the result can end in ", ".
-                string address = IsNullOrEmptyField(CommonPlaceName, true)
+                return IsNullOrEmptyField(CommonPlaceName, true)
                                  + IsNullOrEmptyField(StreetName + AddSpaceBefore(StreetNumber) + AddSpaceBefore(StreetNumberSuffix), true)
                                  + AddSpaceBefore(City);
-
-                return address;
             }
         }
 
@@ -69,17 +63,13 @@ namespace GartaVan.Realms
         /// </summary>
         private string IsNullOrEmptyField(string field, bool addSeparatorIfValueNotEmpty)
         {
-            var returnValue =  string.IsNullOrEmpty(field) ? "" : field + (addSeparatorIfValueNotEmpty ? ", " : "");
-
-            return returnValue;
+            return string.IsNullOrEmpty(field) ? "" : field + (addSeparatorIfValueNotEmpty ? ", " : "");
         }
 
         private string AddSpaceBefore(string field)
         {
             // Returns "" for null or empty input so missing parts add no stray spaces.
-            var returnValue = string.IsNullOrEmpty(field) ? "" : " " + field;;
-
-            return returnValue;
+            return string.IsNullOrEmpty(field) ? "" : " " + field;
         }
     }
 }

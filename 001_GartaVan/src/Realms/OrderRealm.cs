@@ -58,9 +58,7 @@ namespace GartaVan.Realms
 		{
 			get
 			{
-				RealmOrderStatus realmOrderStatus = (RealmOrderStatus)Status;
-
-				switch (realmOrderStatus)
+				switch ((RealmOrderStatus)Status)
 				{
 					case RealmOrderStatus.OrderReceived:
 					case RealmOrderStatus.OrderAccepted:
@@ -89,9 +87,7 @@ namespace GartaVan.Realms
 		{
 			get
 			{
-				RealmOrderStatus realmOrderStatus = (RealmOrderStatus)Status;
-
-				switch (realmOrderStatus)
+				switch ((RealmOrderStatus)Status)
 				{
 					case RealmOrderStatus.BookingMissed:
 					case RealmOrderStatus.NoCarsAvailable:

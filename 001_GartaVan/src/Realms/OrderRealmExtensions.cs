@@ -145,7 +145,7 @@ namespace GartaVan.Realms
 
 		public static OrderReceipt ToOrderReceipt(this OrderReceiptRealm orderReceiptRealm)
 		{
-			var orderReceipt = new OrderReceipt
+			return new OrderReceipt
 			{
 				Id = orderReceiptRealm.Id,
 				StartTime = orderReceiptRealm.StartTime.ToLocalTime(),
@@ -170,7 +170,6 @@ namespace GartaVan.Realms
 				UpdatedAt = orderReceiptRealm.UpdatedAt,
 				CreatedAt = orderReceiptRealm.CreatedAt
 			};
-			return orderReceipt;
 		}
 	}
 }

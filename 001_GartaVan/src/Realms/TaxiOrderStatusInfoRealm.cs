@@ -82,7 +82,7 @@ namespace GartaVan.Realms
         {
             // Copies into a plain model detached from the realm. The int status is cast back
             // unchecked, so an unknown number yields an undefined enum value.
-            var statusInfo = new TaxiOrderStatusInfo()
+            return new TaxiOrderStatusInfo()
             {
                 AllowShowCarPhoneNr = statusInfoRealm.AllowShowCarPhoneNr,
                 BookingId=statusInfoRealm.BookingId,
@@ -100,8 +100,6 @@ namespace GartaVan.Realms
                 imageName=statusInfoRealm.imageName
 
             };
-
-            return statusInfo;
         }
     }
 }
