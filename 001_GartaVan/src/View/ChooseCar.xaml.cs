@@ -66,7 +66,7 @@ namespace GartaVan.View
                 // These local values replace the DynamicResource colours set in the XAML.
                 BackgroundColor = Color.FromHex("#F7FA00");
                 chooseCarTitle.TextColor = Color.Black;
-                carListTitle.TextColor = Color.Black;
+                passengerNrTitle.TextColor = Color.Black;
                 infoLabel.TextColor = Color.Black;
 
                 PassengerNrPicker.BackgroundColor = Color.Black;

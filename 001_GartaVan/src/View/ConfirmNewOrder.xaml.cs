@@ -18,19 +18,18 @@ namespace GartaVan.View
 			this.viewModel = viewModel;
 			BindingContext = this.viewModel;
 
-            // newOrderBtn is the cancel button; these local values override its ErrorColor and
-            // ButtonCommon settings.
+            // These local values override cancelBtn's ErrorColor and the ButtonCommon settings.
             if (BuildConfig.AppName == "Demo Cab Co")
             {
                 this.logoImage.IsVisible = false;
+                this.cancelBtn.TextColor = Color.Black;
+                this.cancelBtn.BackgroundColor = Color.Yellow;
                 this.newOrderBtn.TextColor = Color.Black;
                 this.newOrderBtn.BackgroundColor = Color.Yellow;
-                this.newOrderBtn2.TextColor = Color.Black;
-                this.newOrderBtn2.BackgroundColor = Color.Yellow;
+                this.cancelBtn.WidthRequest = 300;
                 this.newOrderBtn.WidthRequest = 300;
-                this.newOrderBtn2.WidthRequest = 300;
+                this.cancelBtn.CornerRadius = 15;
                 this.newOrderBtn.CornerRadius = 15;
-                this.newOrderBtn2.CornerRadius = 15;
             }
 
         }

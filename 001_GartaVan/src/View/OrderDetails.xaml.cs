@@ -5,18 +5,18 @@ namespace GartaVan.View
 {
     public partial class OrderDetails : ContentPage
     {
-        OrderDetailsViewModel os;
+        OrderDetailsViewModel _viewModel;
         public OrderDetailsViewModel ViewModel
         {
-            get { return os; }
+            get { return _viewModel; }
             set
             {
-                if (Equals(os, value))
+                if (Equals(_viewModel, value))
                 {
                     return;
                 }
 
-                os = value;
+                _viewModel = value;
                 OnPropertyChanged();
             }
         }

@@ -39,7 +39,7 @@ namespace GartaVan.ViewModel
 			}
 		}
 
-		public bool IsOngoing => !orderStateService.CurrentOrder.IsOngoing;
+		public bool IsNotOngoing => !orderStateService.CurrentOrder.IsOngoing;
 
 		public ConfirmNewOrderViewModel(OrderStateService orderStateService)
 		{

@@ -409,9 +409,7 @@ namespace GartaVan.ViewModel
             {
                 // With no provider selected, a generic localized description is shown instead of a
                 // provider name.
-                string desc = orderStateService.SelectedServiceProvider != null ? orderStateService.SelectedServiceProvider.Name : L10n.Localize("OrderEstimateCostDescription2");
-
-                return desc;
+                return orderStateService.SelectedServiceProvider != null ? orderStateService.SelectedServiceProvider.Name : L10n.Localize("OrderEstimateCostDescription2");
             }
         }
 

@@ -432,9 +432,7 @@ namespace GartaVan.ViewModel
                 }
 
                 // Requires at least three characters. Two-letter names are rejected.
-                bool test = Name.Length > 2;
-
-                return test;
+                return Name.Length > 2;
             }
         }
 
@@ -448,17 +446,17 @@ namespace GartaVan.ViewModel
                 }
 
                 Regex regexp = new Regex(phoneRegex);
-                var test = regexp.IsMatch(PhoneNumber);
+                var isValid = regexp.IsMatch(PhoneNumber);
                 // Reports valid only when the e-mail is also valid, so the phone field can't pass
                 // on its own.
-                if (test == true)
-                    test = emailIsValid;
+                if (isValid == true)
+                    isValid = emailIsValid;
 
                 // Any validity check that fails also marks the model busy, which in turn blocks
                 // CanRegister and CanConfirm.
-                IsBusy = !test;
+                IsBusy = !isValid;
 
-                return test;
+                return isValid;
             }
         }
 
@@ -472,9 +470,7 @@ namespace GartaVan.ViewModel
                 }
 
                 Regex regexp = new Regex(phoneRegex);
-                var test = regexp.IsMatch(PhoneNumber);
-
-                return test;
+                return regexp.IsMatch(PhoneNumber);
             }
         }
 
@@ -489,9 +485,7 @@ namespace GartaVan.ViewModel
 
                 Regex regexp = new Regex(emailRegex);
                 // Lower-cased before matching because the pattern accepts only lower-case letters.
-                var test = regexp.IsMatch(Email.ToLower());
-
-                return test;
+                return regexp.IsMatch(Email.ToLower());
             }
         }
 
@@ -505,14 +499,14 @@ namespace GartaVan.ViewModel
                 }
 
                 Regex regexp = new Regex(emailRegex);
-                var test = regexp.IsMatch(Email.ToLower());
+                var isValid = regexp.IsMatch(Email.ToLower());
                 // Reports valid only when the phone number is also valid, mirroring PhoneIsValid.
-                if (test == true)
-                    test = phoneIsValid;
+                if (isValid == true)
+                    isValid = phoneIsValid;
 
-                IsBusy = !test;
+                IsBusy = !isValid;
 
-                return test;
+                return isValid;
             }
         }
 
@@ -526,10 +520,7 @@ namespace GartaVan.ViewModel
                 }
 
                 Regex regexp = new Regex(pinRegex);
-                var test = regexp.IsMatch(Pin);
-
-
-                return test;
+                return regexp.IsMatch(Pin);
             }
         }
 

@@ -49,8 +49,8 @@ namespace GartaVan.ViewModel
 
         public ICommand AddFeedbackCommand => new Command(async () =>
         {
-            var Details = App.Context.Resolve<LeaveFeedback>();
-            await Application.Current.MainPage.Navigation.PushAsync(Details);
+            var feedbackPage = App.Context.Resolve<LeaveFeedback>();
+            await Application.Current.MainPage.Navigation.PushAsync(feedbackPage);
         });
 
         #region Fields
