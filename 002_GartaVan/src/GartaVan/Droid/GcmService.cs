@@ -28,7 +28,7 @@ namespace GartaVan.Droid
 
         public GcmService() : base(new[] { "YOUR_GCM_SENDER_ID" })
         {
-            Log.Info("GartaVanBroadcastReceiver-GCM", "GcmService() constructor");
+            Log.Info(BroadcastReceiver.TAG, "GcmService() constructor");
             // Each new instance takes over App.NotificationHub, so the most recently built service
             // is the one the shared app sees.
             App.NotificationHub = this;
@@ -36,7 +36,7 @@ namespace GartaVan.Droid
 
         protected override void OnRegistered(Context context, string registrationId)
         {
-            Log.Verbose("GartaVanBroadcastReceiver-GCM", "GCM Registered: " + registrationId);
+            Log.Verbose(BroadcastReceiver.TAG, "GCM Registered: " + registrationId);
             RegistrationID = registrationId;
             // The stored token is written only when it differs, which avoids a settings write on
             // repeated registrations with the same id.
@@ -61,7 +61,7 @@ namespace GartaVan.Droid
 
         protected override void OnMessage(Context context, Intent intent)
         {
-            Log.Info("GartaVanBroadcastReceiver-GCM", "GCM Message Received!");
+            Log.Info(BroadcastReceiver.TAG, "GCM Message Received!");
 
             var msg = new StringBuilder();
 
@@ -87,12 +87,12 @@ namespace GartaVan.Droid
 
         protected override void OnUnRegistered(Context context, string registrationId)
         {
-            Log.Verbose("GartaVanBroadcastReceiver-GCM", "GCM Unregistered: " + registrationId);
+            Log.Verbose(BroadcastReceiver.TAG, "GCM Unregistered: " + registrationId);
         }
 
         protected override bool OnRecoverableError(Context context, string errorId)
         {
-            Log.Warn("GartaVanBroadcastReceiver-GCM", "Recoverable Error: " + errorId);
+            Log.Warn(BroadcastReceiver.TAG, "Recoverable Error: " + errorId);
             
 
             return base.OnRecoverableError(context, errorId);
@@ -100,7 +100,7 @@ namespace GartaVan.Droid
 
         protected override void OnError(Context context, string errorId)
         {
-            Log.Error("GartaVanBroadcastReceiver-GCM", "GCM Error: " + errorId);
+            Log.Error(BroadcastReceiver.TAG, "GCM Error: " + errorId);
         }
 
         /// <summary>

@@ -20,8 +20,7 @@ namespace GartaVan.Droid
         protected override void OnResume()
         {
             base.OnResume();
-            Intent startupWork = new Intent(this, typeof(MainActivity));
-            StartActivity(startupWork);
+            StartActivity(new Intent(this, typeof(MainActivity)));
         }
     }
 }

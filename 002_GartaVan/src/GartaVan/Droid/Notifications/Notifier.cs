@@ -29,7 +29,7 @@ namespace GartaVan.Droid.Notifications
         /// </summary>
         public static void UseChannel(Context context, Android.App.Notification.Builder builder)
         {
-            if ((int)Build.VERSION.SdkInt >= 26)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 (context.GetSystemService(Context.NotificationService) as NotificationManager)?.CreateNotificationChannel(new NotificationChannel(ChannelId, App.AppTitle, NotificationImportance.Default));
                 builder.SetChannelId(ChannelId);

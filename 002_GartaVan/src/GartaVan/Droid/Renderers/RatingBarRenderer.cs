@@ -82,7 +82,7 @@ namespace GartaVan.Droid.Renderers
         {
             if ((int)Build.VERSION.SdkInt >= 21)
             {
-                DrawableCompat.SetTint(drawable, (int)element.GetFillColor().ToAndroid());
+                DrawableCompat.SetTint(drawable, element.GetFillColor().ToAndroid());
             }
             else
             {

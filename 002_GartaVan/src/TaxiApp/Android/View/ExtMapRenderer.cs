@@ -127,7 +127,7 @@ namespace TaxiApp.Android.View
             base.OnElementChanged(e);
             if (Control != null)
             {
-                ((MapView)Control).GetMapAsync(this);
+                Control.GetMapAsync(this);
             }
         }
 
