@@ -89,8 +89,6 @@ namespace GartaVan.ViewModel
                         return (Color)Application.Current.Resources["ErrorColor"];
                     case Model.OrderStatus.Handled:
                         // Handled uses the brand colour whether or not a receipt exists.
-                        var ordrerReceipt = order.OrderReceipt;
-
                         return (Color)Application.Current.Resources["BrandColor"];
                     default:
                         if (Order.IsOngoing)
@@ -122,7 +120,6 @@ namespace GartaVan.ViewModel
                     case Model.OrderStatus.WaitingForCardBalance:
                         return (Color)Application.Current.Resources["BrandTextColor"];
                     case Model.OrderStatus.Handled:
-                        var ordrerReceipt = order.OrderReceipt;
                         return (Color)Application.Current.Resources["BrandTextColor"];
                     default:
                         if (Order.IsOngoing)

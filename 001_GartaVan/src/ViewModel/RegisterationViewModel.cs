@@ -640,7 +640,7 @@ namespace GartaVan.ViewModel
             }
             else
             {
-                var cancel = await App.Notificator.Notify(ToastNotificationType.Error,
+                await App.Notificator.Notify(ToastNotificationType.Error,
                     L10n.Localize("Error"),
                     L10n.Localize("SomethingWrong"), TimeSpan.FromSeconds(5));
             }
@@ -685,7 +685,7 @@ namespace GartaVan.ViewModel
             }
             else
             {
-                var cancel = await App.Notificator.Notify(ToastNotificationType.Error,
+                await App.Notificator.Notify(ToastNotificationType.Error,
                                                             L10n.Localize("IncorrectPin"),
                                                            L10n.Localize("CheckPin"), TimeSpan.FromSeconds(5));
             }
