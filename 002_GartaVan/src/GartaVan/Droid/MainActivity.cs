@@ -93,7 +93,7 @@ namespace GartaVan.Droid
             // Clearing the window background avoids drawing it under the Forms content.
             Window.SetBackgroundDrawable(null);
 
-            var settings = DependencyService.Get<ISecureAuthStore>();
+            DependencyService.Get<ISecureAuthStore>();
             GooglePlayStoreService.Initialize(this);
 
             // Routes the launch intent through the same path used for intents delivered to the
